@@ -480,7 +480,7 @@ namespace TalvoVik
                         // the managed size of CE_FIND_DATA; that layout has to stay in step with
                         // the device record or every entry after the first is read from the wrong
                         // offset.
-                        ptr = new IntPtr(ptr.ToInt32() + Marshal.SizeOf(fd));
+                        ptr = new IntPtr(ptr.ToInt64() + Marshal.SizeOf(fd));
                     }
 
                     // The array is allocated on the device side and is released only through

@@ -481,7 +481,7 @@ namespace TalvoVik
 
                             for (int i = 0; i < nStructCount; i++)
                             {
-                                System.IntPtr ArrayStructPointer = new System.IntPtr(handle.AddrOfPinnedObject().ToInt32() + i * nStructSize);
+                                System.IntPtr ArrayStructPointer = new System.IntPtr(handle.AddrOfPinnedObject().ToInt64() + i * nStructSize);
                                 apps_array[i] = (MLINK_APP)System.Runtime.InteropServices.Marshal.PtrToStructure(ArrayStructPointer, typeof(MLINK_APP));
                             }
 
@@ -902,7 +902,7 @@ namespace TalvoVik
             for (int i = 0; i < nStructCount; i++)
             {
                 System.IntPtr ArrayStructPointer = new System.IntPtr(
-                  handle.AddrOfPinnedObject().ToInt32() + i * nStructSize);
+                  handle.AddrOfPinnedObject().ToInt64() + i * nStructSize);
 
                 result_array[i] = (T)System.Runtime.InteropServices.Marshal.PtrToStructure(
                   ArrayStructPointer, typeof(T));

@@ -786,7 +786,7 @@ namespace TalvoVik
         {
             MainWin parent = this.ParentForm as MainWin;
             // Only queues the fetch request. Nothing in this control is refreshed here.
-            parent.PutUserCommandInQueue(UserCommandType.FETCH_SMS, null, 0);
+            parent.PutUserCommandInQueue((int)UserCommand.FETCH_SMS, null, 0);
         }
 
         private void FolderCombo_SelectedIndexChanged(object sender, EventArgs e)

@@ -1,0 +1,9 @@
+using System;
+using System.Windows.Forms;
+
+namespace TalvoVik
+{
+    public class NewTaskDialog : Form
+    {
+    }
+}
