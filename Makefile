@@ -19,7 +19,7 @@ $(BUILD)/lib%.so: stubs/%.c
 	gcc -shared -fPIC -O2 -Wall -o $@ $< -ldl -lpthread
 
 $(BUILD)/PhoneStub.exe: $(PHONE) $(BUILD)/Program.exe
-	mcs -nologo -out:$@ -r:$(BUILD)/Program.exe -r:System.Drawing $(PHONE)
+	mcs -nologo -out:$@ -r:$(BUILD)/Program.exe -r:System.Drawing -r:System.Windows.Forms $(PHONE)
 
 $(BUILD)/ceappmgr.exe: $(APPMGR)
 	mcs -nologo -out:$@ $(APPMGR)
@@ -28,7 +28,7 @@ test: all
 	dotnet build tests/Tests.csproj -nologo -v q
 	xvfb-run -a mono $(XUNIT) $(BUILD)/Tests.dll -noshadow | tee $(BUILD)/test.log; \
 	  status=$${PIPESTATUS[0]}; \
-	  awk -F'[:,] *' '/Total:/ { for (i = 1; i < NF; i++) { if ($$i == "Total") t = $$(i+1); if ($$i == "Failed") f = $$(i+1); if ($$i == "Errors") e = $$(i+1) } } END { print t - f - e " passed, " f + e " failed" }' $(BUILD)/test.log; \
+	  awk '/Total:/ { for (i = 1; i <= NF; i++) { if ($$i == "Total:") t = $$(i+1) + 0; if ($$i == "Errors:") e = $$(i+1) + 0; if ($$i == "Failed:") f = $$(i+1) + 0 } } END { print t - f - e " passed, " f + e " failed" }' $(BUILD)/test.log; \
 	  exit $$status
 
 run: all

@@ -16,11 +16,13 @@ namespace TalvoVik.Tests
 
         static Ui()
         {
+            // The UI thread must not touch Ui's statics while this constructor runs.
             var ready = new ManualResetEvent(false);
+            Control control = null;
             var thread = new Thread(() =>
             {
-                marshal = new Control();
-                marshal.CreateControl();
+                control = new Control();
+                control.CreateControl();
                 ready.Set();
                 Application.Run();
             });
@@ -28,6 +30,7 @@ namespace TalvoVik.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.WaitOne();
+            marshal = control;
         }
 
         public static T Run<T>(Func<T> f)
