@@ -55,9 +55,9 @@ namespace TalvoVik
             int i;
 
             //parse file name from selected file;
-            i = cab_file.LastIndexOf("\\");
-            // Example: "C:\apps\foo.cab" gives i = 7, directory "C:\apps\" and cab_name "foo.cab".
-            // With no backslash, i is -1, so directory is empty and cab_name is the whole string.
+            i = cab_file.LastIndexOf(Path.DirectorySeparatorChar);
+            // Example: "C:\apps\foo.cab" gives i = 7, directory "C:\apps\" and cab_name "foo.cab"
+            // ("/home/x/foo.cab" under Mono on Linux, where the separator is "/").
             directory = cab_file.Remove(i + 1, cab_file.Length - i - 1);
             cab_name = cab_file.Substring(i + 1, cab_file.Length - i - 1);
 
@@ -132,7 +132,7 @@ namespace TalvoVik
                         {
                             // Strip the folder and the four-character ".url" to get the title,
                             // e.g. "C:\x\News.url" becomes "News".
-                            int i = dataArrayStr[0].LastIndexOf("\\");
+                            int i = dataArrayStr[0].LastIndexOf(Path.DirectorySeparatorChar);
                             dataArrayStr[0] = dataArrayStr[0].Substring(i + 1, dataArrayStr[0].Length - i - 1);
                             dataArrayStr[0] = dataArrayStr[0].Remove(dataArrayStr[0].Length - 4);
                             URLLINK n_url = default(URLLINK);
