@@ -26,7 +26,7 @@ $(BUILD)/ceappmgr.exe: $(APPMGR)
 
 test: all
 	dotnet build tests/Tests.csproj -nologo -v q
-	xvfb-run -a mono $(XUNIT) $(BUILD)/Tests.dll -noshadow | tee $(BUILD)/test.log; \
+	xvfb-run -a mono $(XUNIT) $(BUILD)/Tests.dll -noshadow -parallel none | tee $(BUILD)/test.log; \
 	  status=$${PIPESTATUS[0]}; \
 	  awk '/Total:/ { for (i = 1; i <= NF; i++) { if ($$i == "Total:") t = $$(i+1) + 0; if ($$i == "Errors:") e = $$(i+1) + 0; if ($$i == "Failed:") f = $$(i+1) + 0 } } END { print t - f - e " passed, " f + e " failed" }' $(BUILD)/test.log; \
 	  exit $$status
