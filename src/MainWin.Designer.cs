@@ -32,7 +32,7 @@ namespace TalvoVik
             this.outlookBar1 = new OutlookStyleControls.OutlookBar();
             this.contentPanel = new System.Windows.Forms.Panel();
             this.screenPanel = new System.Windows.Forms.Panel();
-            this.deskPicture = new System.Windows.Forms.PictureBox();
+            this.deskPicture = new TalvoVik.ScreenPicture();
             this.phoneWindow1 = new TalvoVik.PhoneWindow();
             this.smsView1 = new TalvoVik.SMSView();
             this.dayview1 = new TalvoVik.Dayview();

@@ -70,6 +70,7 @@ namespace TalvoVik
             picturesView1 = new PicturesView(this);
             picturesView1.Dock = DockStyle.Fill;
             contentPanel.Controls.Add(picturesView1);
+            InitScreen();
 
             // Panel i belongs to outlook button i.
             panels = new Control[] { screenPanel, phoneWindow1, smsView1, dayview1, ceBrowser1, picturesView1, installCabWindow1, infoPanel };
@@ -153,6 +154,7 @@ namespace TalvoVik
         {
             connected = false;
             ShowConnectedState();
+            ShowPhoneGone();
         }
 
         private void MainWin_FormClosing(object sender, FormClosingEventArgs e)

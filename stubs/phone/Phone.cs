@@ -122,7 +122,8 @@ partial class Phone
         }
         catch (IOException)
         {
-            Console.WriteLine("the desktop closed the link");
+            if (running)
+                Console.WriteLine("the desktop closed the link");
         }
     }
 
