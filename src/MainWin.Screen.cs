@@ -39,6 +39,7 @@ namespace TalvoVik
         {
             appsStrip = new ToolStrip();
             appsStrip.GripStyle = ToolStripGripStyle.Hidden;
+            appsStrip.Font = infoLabel.Font;
             appsStrip.Dock = DockStyle.Top;
             screenPanel.Controls.Add(appsStrip);
             deskPicture.Top = appsStrip.Height;
@@ -100,7 +101,6 @@ namespace TalvoVik
             if (dev_info != null)
             {
                 DEV_INFO d = dev_info.Value;
-                status = d.device_name + "  ";
                 info += "Device: " + d.device_name + "\nManufacturer: " + d.manufacturer + "\nModel: " + d.model +
                     "\nOS version: " + d.os_version + "\nIMEI: " + d.imei + "\n\n";
             }
@@ -109,7 +109,7 @@ namespace TalvoVik
                 TITLE_BAR_INFO t = title_info.Value;
                 string line = t.operator_name + "  signal " + t.signal_level + "%  battery " + t.battery_level + "%" +
                     (t.battery_charging != 0 ? " (charging)" : "") + "  " + t.time;
-                status += line;
+                status = line;
                 info += "Operator: " + line + "\n\n";
             }
             if (sys_info != null)

@@ -251,7 +251,7 @@ partial class Phone
     {
         if (!dirty && Clock() == drawn_clock)
         {
-            Thread.Sleep(20);
+            Thread.Sleep(10);
             return;
         }
         ushort[] frame = Render();
@@ -290,7 +290,7 @@ partial class Phone
         }
         if (runs == 0)
         {
-            Thread.Sleep(20);
+            Thread.Sleep(10);
             return;
         }
         units[0] = (ushort)runs;
