@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace TalvoVik.Tests
+{
+    /// <summary>
+    /// The phone's file store through the RAPI stand-in, on a phone folder each test makes.
+    /// </summary>
+    public class FileStoreTests : IDisposable
+    {
+        readonly string phone = Path.Combine(Path.GetTempPath(), "phonefs_" + Guid.NewGuid().ToString("N"));
+        readonly string desk = Path.Combine(Path.GetTempPath(), "desk_" + Guid.NewGuid().ToString("N"));
+
+        public FileStoreTests()
+        {
+            Directory.CreateDirectory(phone);
+            Directory.CreateDirectory(desk);
+            Environment.SetEnvironmentVariable("TALVOVIK_PHONE_DIR", phone);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(phone, true);
+            Directory.Delete(desk, true);
+        }
+
+        static void Write(string path, int size)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, Enumerable.Range(0, size).Select(i => (byte)i).ToArray());
+        }
+
+        [Fact]
+        public void BrowserListsFoldersFirstWithSizesAndUp()
+        {
+            Write(phone + "/Docs/b.txt", 1536);
+            Write(phone + "/Docs/a.bin", 100);
+            Directory.CreateDirectory(phone + "/Docs/Sub");
+            var form = Ui.Run(() => { var f = new Form(); f.Controls.Add(new CeBrowser()); f.Show(); return f; });
+            try
+            {
+                var rows = Ui.Run(() =>
+                {
+                    var b = (CeBrowser)form.Controls[0];
+                    var root = b.fileListView.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    Assert.Equal(new[] { "Docs" }, root);
+                    b.current_folder = @"\Docs\";
+                    b.fileListView.Items.Clear();
+                    b.GetFileListFromDevice(b.current_folder + "*.*");
+                    return b.fileListView.Items.Cast<ListViewItem>()
+                        .Select(i => i.Text + (i.SubItems.Count > 1 ? " " + i.SubItems[1].Text : "")).ToArray();
+                });
+                Assert.Equal(new[] { "..", "Sub", "a.bin 100B", "b.txt " + 1.5f.ToString(".##") + "K" }, rows);
+            }
+            finally { Ui.Run(() => form.Dispose()); }
+        }
+
+        [Fact]
+        public void DeleteDirectoryRemovesTheWholeTree()
+        {
+            Write(phone + "/Tree/a.txt", 10);
+            Write(phone + "/Tree/Sub/b.txt", 20);
+            Directory.CreateDirectory(phone + "/Tree/Sub/Empty");
+            Directory.CreateDirectory(phone + "/Keep");
+            Assert.Equal(0, CeCopy.DeleteDirectory(@"\Tree"));
+            Assert.Equal(new[] { Path.Combine(phone, "Keep") }, Directory.GetFileSystemEntries(phone));
+        }
+        [Fact]
+        public void TreeCopiedToThePhoneAndBack()
+        {
+            Write(desk + "/Album/one.jpg", 150000);
+            Write(desk + "/Album/Sub/two.txt", 7);
+            Directory.CreateDirectory(phone + "/Card");
+            var ended = new AutoResetEvent(false);
+            var copy = new CeCopy();
+            copy.OnDataCopying += (o, e) => { if (e.copy_event == CeCopyEvent.CopyEnd) ended.Set(); };
+
+            copy.CopyToDevice(new[] { desk + "/Album" }, @"\Card");
+            Assert.True(ended.WaitOne(10000));
+            Assert.Equal(File.ReadAllBytes(desk + "/Album/one.jpg"), File.ReadAllBytes(phone + "/Card/Album/one.jpg"));
+            Assert.Equal(File.ReadAllBytes(desk + "/Album/Sub/two.txt"), File.ReadAllBytes(phone + "/Card/Album/Sub/two.txt"));
+
+            Directory.CreateDirectory(desk + "/Back");
+            copy.CopyFromDevice(new[] { @"\Card\Album" }, desk + "/Back", false);
+            Assert.True(ended.WaitOne(10000));
+            Assert.Equal(File.ReadAllBytes(desk + "/Album/one.jpg"), File.ReadAllBytes(desk + "/Back/Album/one.jpg"));
+            Assert.Equal(File.ReadAllBytes(desk + "/Album/Sub/two.txt"), File.ReadAllBytes(desk + "/Back/Album/Sub/two.txt"));
+        }
+
+        [Fact]
+        public void DragOutGivesLocalCopiesAtTheDrop()
+        {
+            Write(phone + "/Pics/a.jpg", 3000);
+            Write(phone + "/Pics/Trip/b.jpg", 50);
+            var data = new ShellDataObject();
+            data.SetData(DataFormats.FileDrop, new[] { @"\Pics\a.jpg", @"\Pics\Trip" });
+            data.SetData("InShellDragLoop", 1);
+            Assert.Equal(new[] { @"\Pics\a.jpg", @"\Pics\Trip" }, (string[])data.GetData(DataFormats.FileDrop));
+
+            data.SetData("InShellDragLoop", 0);
+            var local = Ui.Run(() => (string[])data.GetData(DataFormats.FileDrop));
+            try
+            {
+                Assert.Equal(new[] { "a.jpg", "Trip" }, local.Select(Path.GetFileName));
+                Assert.Equal(File.ReadAllBytes(phone + "/Pics/a.jpg"), File.ReadAllBytes(local[0]));
+                Assert.Equal(File.ReadAllBytes(phone + "/Pics/Trip/b.jpg"), File.ReadAllBytes(local[1] + "/b.jpg"));
+            }
+            finally { Directory.Delete(Path.GetDirectoryName(local[0]), true); }
+        }
+    }
+}
