@@ -378,13 +378,16 @@ namespace TalvoVik
 
         for (int i = 0; i < source_items.Length; ++i)
         {
+            // The name is cut at the last "\" of the device path: Path.GetFileName splits only at
+            // the desktop's separator, which is "/" under Mono.
+            string name = source_items[i].Substring(source_items[i].LastIndexOf('\\') + 1);
             if (IsItemDirectory(source_items[i]))
             {
-                XCopyFolderFromDevice(source_items[i], dest + "\\" + System.IO.Path.GetFileName(source_items[i]));
+                XCopyFolderFromDevice(source_items[i], dest + "\\" + name);
             }
             else
             {
-                CopyFileFromDevice(Convert.ToString(source_items[i]), dest + "\\" + System.IO.Path.GetFileName(source_items[i]));
+                CopyFileFromDevice(Convert.ToString(source_items[i]), dest + "\\" + name);
             }
 
             if (CopyingCanceled)
