@@ -260,8 +260,9 @@ namespace TalvoVik
                 private void pathCombo_SelectedIndexChanged(object sender, EventArgs e)
                 {
                     fileListView.Items.Clear();
-                    GetFileListFromDevice(pathCombo.Text + "*.*");
+                    // current_folder is set first: the listing adds ".." by it.
                     current_folder = pathCombo.Text;
+                    GetFileListFromDevice(pathCombo.Text + "*.*");
                 }
             #endregion
 
@@ -642,7 +643,7 @@ namespace TalvoVik
 
                     copy_dlg.progressBar1.Value = copy_percent;
                     copy_dlg.lblFileName.Text = filename;
-                    copy_dlg.lblFromTo.Text = "From '" + Path.GetFileName(source_folder_path) + "' to '" + Path.GetFileName(dest_folder_path) + "'";
+                    copy_dlg.lblFromTo.Text = "From '" + Path.GetFileName(source_folder_path) + "' to '" + dest_folder_path.Substring(dest_folder_path.LastIndexOf('\\') + 1) + "'";
                 }
 
                 /// <summary>

@@ -492,7 +492,9 @@ namespace TalvoVik
                     String filename = System.IO.Path.GetFileName(source_file);
                     String source_folderpath = System.IO.Path.GetDirectoryName(source_file);
 
-                    String dest_folderpath = System.IO.Path.GetDirectoryName(dest_file);
+                    // The device path is cut at its last "\", which Path.GetDirectoryName doesn't
+                    // take for a separator under Mono.
+                    String dest_folderpath = dest_file.Substring(0, dest_file.LastIndexOf('\\')).TrimEnd('\\');
                     uint bytes_copied = 0;
                     // The loop ends when a read fails or returns zero bytes at end of file.
                     while ((ReadFile(source_file_handle, buffer, (uint)buffer.Length, out nNumberOfBytesRead, IntPtr.Zero) > 0) && (nNumberOfBytesRead > 0))
