@@ -378,13 +378,16 @@ namespace TalvoVik
 
         for (int i = 0; i < source_items.Length; ++i)
         {
+            // The name is cut at the last "\" of the device path: Path.GetFileName splits only at
+            // the desktop's separator, which is "/" under Mono.
+            string name = source_items[i].Substring(source_items[i].LastIndexOf('\\') + 1);
             if (IsItemDirectory(source_items[i]))
             {
-                XCopyFolderFromDevice(source_items[i], dest + "\\" + System.IO.Path.GetFileName(source_items[i]));
+                XCopyFolderFromDevice(source_items[i], dest + "\\" + name);
             }
             else
             {
-                CopyFileFromDevice(Convert.ToString(source_items[i]), dest + "\\" + System.IO.Path.GetFileName(source_items[i]));
+                CopyFileFromDevice(Convert.ToString(source_items[i]), dest + "\\" + name);
             }
 
             if (CopyingCanceled)
@@ -489,7 +492,9 @@ namespace TalvoVik
                     String filename = System.IO.Path.GetFileName(source_file);
                     String source_folderpath = System.IO.Path.GetDirectoryName(source_file);
 
-                    String dest_folderpath = System.IO.Path.GetDirectoryName(dest_file);
+                    // The device path is cut at its last "\", which Path.GetDirectoryName doesn't
+                    // take for a separator under Mono.
+                    String dest_folderpath = dest_file.Substring(0, dest_file.LastIndexOf('\\')).TrimEnd('\\');
                     uint bytes_copied = 0;
                     // The loop ends when a read fails or returns zero bytes at end of file.
                     while ((ReadFile(source_file_handle, buffer, (uint)buffer.Length, out nNumberOfBytesRead, IntPtr.Zero) > 0) && (nNumberOfBytesRead > 0))
