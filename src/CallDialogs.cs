@@ -11,7 +11,7 @@ namespace TalvoVik
     public class CallDialog : Form
     {
         protected MainWin main;
-        protected Label callerLabel = new Label();
+        public Label callerLabel = new Label();
         protected FlowLayoutPanel buttonPanel = new FlowLayoutPanel();
 
         public CallDialog(MainWin main, string title, CALLER_ID cid, int height)
