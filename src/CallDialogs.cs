@@ -89,7 +89,7 @@ namespace TalvoVik
     /// <summary>
     /// A call in progress. Hold and Speaker show the state the phone reports
     /// (MD_PHONE_ONHOLD_ACTIVATED, MD_PHONE_SPEAKERPHONE_ACTIVATED); Mute, which the phone does
-    /// not report, toggles on the click. The line buttons show while two calls are active.
+    /// not report, toggles on the click. A toggle that is on is checked and coloured. The line buttons show while two calls are active.
     /// </summary>
     public class TalkingDialog : CallDialog
     {
@@ -112,6 +112,7 @@ namespace TalvoVik
             CheckBox toggle = new CheckBox();
             toggle.Appearance = Appearance.Button;
             toggle.AutoCheck = auto_check;
+            toggle.CheckedChanged += delegate { toggle.BackColor = toggle.Checked ? Color.LightSkyBlue : SystemColors.Control; };
             return toggle;
         }
 

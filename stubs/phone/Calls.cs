@@ -1,8 +1,10 @@
 // Stand-in for the phone's telephone and contacts (part of the phone stand-in, see Phone.cs).
 // Contacts come from \Windows\Data\contacts.txt: name TAB mobile TAB home TAB work.
-// The desktop dials (MD_CALL_NUMBER, a CALLER_ID with the number) and answers, ignores,
-// holds, mutes, ends calls and picks lines; the other party is played by typed commands:
-//   call NUMBER [NAME]   someone calls the phone (a second call while talking waits on line 2)
+// The desktop dials (MD_CALL_NUMBER, a CALLER_ID with the number; refused with
+// MD_CALL_NUMBER_REPLY 0 while a call is in progress) and answers, ignores, holds, mutes,
+// ends calls and picks lines; the other party is played by typed commands:
+//   call NUMBER [NAME]   someone calls the phone (NUMBER one word; without NAME the contacts
+//                        name it); a second call while talking waits on line 2
 //   answer               the number being dialled answers
 //   hangup               the other party hangs up: the ringing call, the call being dialled,
 //                        or else the current call
@@ -179,12 +181,14 @@ partial class Phone
     }
 
     /// <summary>
-    /// The desktop's talking dialog shows the current call and whether it is on hold.
+    /// The desktop's talking dialog shows the current call, whether it is on hold and the
+    /// speakerphone's state.
     /// </summary>
     void ShowCurrent()
     {
         SendStructs(ClientHandler.MD_PHONE_START_TALKING, current.id);
         Send(ClientHandler.MD_PHONE_ONHOLD_ACTIVATED, BitConverter.GetBytes(current.held ? 1 : 0));
+        Send(ClientHandler.MD_PHONE_SPEAKERPHONE_ACTIVATED, BitConverter.GetBytes(speaker ? 1 : 0));
     }
 
     void SendCount()
@@ -219,7 +223,8 @@ partial class Phone
     }
 
     /// <summary>
-    /// Ends the current call; a call left on the other line becomes the current one.
+    /// Ends the current call (the microphone is on again); a call left on the other line
+    /// becomes the current one.
     /// </summary>
     void EndTalking(string how)
     {
@@ -230,13 +235,14 @@ partial class Phone
         calls.Remove(current);
         SendStructs(ClientHandler.MD_PHONE_STOP_TALKING, info);
         Console.WriteLine("call with " + Who(current) + " " + how + " after " + info.duration + " s");
+        muted = false;
         current = Find(c => !c.ringing);
         if (current != null)
             ShowCurrent();
         if (calls.Count > 0)
             SendCount();
         else
-            speaker = muted = false;
+            speaker = false;
     }
 
     void SelectLine(int line)
