@@ -303,9 +303,9 @@ namespace TalvoVik
                     final_datetime = foldername_dt.ToShortDateString();
                 }
 
-                // The Sent Items folder lists the recipient's name. Every other folder lists the
+                // Sent Items and Outbox list the recipient's name. Every other folder lists the
                 // sender's name.
-                if (FolderCombo.Text == "Sent Items")
+                if (FolderCombo.Text == "Sent Items" || FolderCombo.Text == "Outbox")
                 {
                     SMSListView.Items.Add(new ListViewItem(new string[] {msg.to_name,
                         msg.msgtext, final_datetime}));
