@@ -33,6 +33,7 @@ namespace TalvoVik
             msgText.Text = smsData.msgtext;
             msgText.Multiline = true;
             msgText.ReadOnly = true;
+            msgText.TabStop = false;
             msgText.ScrollBars = ScrollBars.Vertical;
             msgText.Location = new Point(8, 28);
             msgText.Size = new Size(264, 70);

@@ -874,9 +874,10 @@ namespace TalvoVik
                 }
                 parent_form.ProcessSms(newSMS);
                 inputBox.Clear();
-                // Marking the key handled keeps the Return from being inserted into the emptied
-                // box.
+                // Suppressing the key press keeps the Return from being inserted into the emptied
+                // box (marking it handled alone does not, under Mono).
                 e.Handled = true;
+                e.SuppressKeyPress = true;
             }
         }
 
