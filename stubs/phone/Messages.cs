@@ -1,9 +1,10 @@
 // Stand-in for the phone's message store (its SMS folders) and its SMS radio.
 // Each folder is a data file in \Windows\Data (README, "Phone stand-in: messages"): sms_inbox.txt,
 // sms_sent.txt, sms_drafts.txt, sms_outbox.txt, sms_deleted.txt, one message a row:
-// oid, from_name, from_phone, to_name, to_phone, date time (yyyy-MM-dd HH:mm), unread (0/1), text
-// (a line break in the text is written \n). A sent SMS is appended to sms_sent.txt; typed
-// "sms NUMBER NAME TEXT" (NAME with _ for spaces) appends to sms_inbox.txt as if it had arrived.
+// oid, from_name, from_phone, to_name, to_phone, date time (yyyy-MM-dd HH:mm, or HH:mm:ss), unread
+// (0/1), text (a line break in the text is written \n). A sent SMS is appended to sms_sent.txt;
+// typed "sms NUMBER NAME TEXT" (NAME with _ for spaces) appends to sms_inbox.txt as if it had
+// arrived. The numbers of both keep only their digits and a leading +, as the network has them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +13,7 @@ using TalvoVik;
 
 partial class Phone
 {
-    const string SMS_DATE_FORMAT = "yyyy-MM-dd HH:mm";
+    static readonly string[] SMS_DATE_FORMATS = { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm" };
 
     /// <summary>The data file and the MAPI folder name of each folder.</summary>
     static readonly string[,] sms_folders = {
@@ -32,7 +33,7 @@ partial class Phone
         handlers[ClientHandler.MD_SMS_SENDSMS] = data =>
         {
             MySms sms = FromBytes<MySms>(data);
-            string number = (sms.phone_num ?? "").Trim();
+            string number = SmsAddress(sms.phone_num ?? "");
             string text = sms.sms_message ?? "";
             if (number.Length == 0 || text.Trim().Length == 0)
             {
@@ -55,14 +56,14 @@ partial class Phone
             }
             string name = words[2].Replace('_', ' ');
             string text = string.Join(" ", words, 3, words.Length - 3);
-            MAPI_MSG msg = StoreSms(0, name, words[1], "", "", text, 1);
+            MAPI_MSG msg = StoreSms(0, name, SmsAddress(words[1]), "", "", text, 1);
             NEW_SMS_ARRIVAL arrival = new NEW_SMS_ARRIVAL();
             arrival.from_name = name;
-            arrival.from_phone = words[1];
+            arrival.from_phone = msg.from_phone;
             arrival.msgtext = text;
             SendStructs(ClientHandler.MD_NEW_SMS_ARRIVED, arrival);
             SendStructs(ClientHandler.MD_SMSVIEW_UPDATE_SINGLE_MAPI_MSG, msg);
-            Console.WriteLine("sms from " + words[1] + " arrived");
+            Console.WriteLine("sms from " + msg.from_phone + " arrived");
         };
     }
 
@@ -83,7 +84,7 @@ partial class Phone
             msg.to_name = row[3];
             msg.to_phone = row[4];
             msg.folder_name = sms_folders[i, 1];
-            SYSTEMTIME time = ToSystemTime(DateTime.ParseExact(row[5], SMS_DATE_FORMAT, CultureInfo.InvariantCulture));
+            SYSTEMTIME time = ToSystemTime(DateTime.ParseExact(row[5], SMS_DATE_FORMATS, CultureInfo.InvariantCulture, DateTimeStyles.None));
             // A draft was never delivered: only its last edit time is set.
             if (msg.folder_name != "Drafts")
                 msg.delivery_time = time;
@@ -110,7 +111,7 @@ partial class Phone
         string path = Local(@"\Windows\Data\" + sms_folders[i, 0]);
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         string row = string.Join("\t", new string[] { oid.ToString(), from_name, from_phone, to_name, to_phone,
-            DateTime.Now.ToString(SMS_DATE_FORMAT, CultureInfo.InvariantCulture), unread.ToString(),
+            DateTime.Now.ToString(SMS_DATE_FORMATS[0], CultureInfo.InvariantCulture), unread.ToString(),
             text.Replace("\r\n", "\n").Replace("\n", "\\n") });
         string old = File.Exists(path) ? File.ReadAllText(path) : "";
         File.AppendAllText(path, (old.Length > 0 && !old.EndsWith("\n") ? "\n" : "") + row + "\n");
@@ -119,6 +120,20 @@ partial class Phone
             if (m.oid == oid)
                 return m;
         throw new InvalidOperationException("the stored message was not read back");
+    }
+
+    /// <summary>
+    /// A number as an SMS address: its digits and a leading +, e.g. "+46 70 123-4567" gives
+    /// "+46701234567".
+    /// </summary>
+    static string SmsAddress(string number)
+    {
+        number = number.Trim();
+        string digits = number.StartsWith("+") ? "+" : "";
+        foreach (char c in number)
+            if (char.IsDigit(c))
+                digits += c;
+        return digits;
     }
 
     static SYSTEMTIME ToSystemTime(DateTime t)
