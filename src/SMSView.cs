@@ -303,9 +303,9 @@ namespace TalvoVik
                     final_datetime = foldername_dt.ToShortDateString();
                 }
 
-                // The Sent Items folder lists the recipient's name. Every other folder lists the
+                // Sent Items and Outbox list the recipient's name. Every other folder lists the
                 // sender's name.
-                if (FolderCombo.Text == "Sent Items")
+                if (FolderCombo.Text == "Sent Items" || FolderCombo.Text == "Outbox")
                 {
                     SMSListView.Items.Add(new ListViewItem(new string[] {msg.to_name,
                         msg.msgtext, final_datetime}));
@@ -874,9 +874,10 @@ namespace TalvoVik
                 }
                 parent_form.ProcessSms(newSMS);
                 inputBox.Clear();
-                // Marking the key handled keeps the Return from being inserted into the emptied
-                // box.
+                // Suppressing the key press keeps the Return from being inserted into the emptied
+                // box (marking it handled alone does not, under Mono).
                 e.Handled = true;
+                e.SuppressKeyPress = true;
             }
         }
 
