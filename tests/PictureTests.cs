@@ -132,10 +132,12 @@ namespace TalvoVik.Tests
                     }));
                     click.Start();
                     Func<PictureBox> box = () => Application.OpenForms.OfType<PictureShowDialog>().Select(d => (PictureBox)d.Controls.Find("pictureBox", true)[0]).FirstOrDefault();
-                    Assert.True(Ui.WaitFor(() => box() != null && box().Image != null));
-                    Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "My Documents", "My Pictures", name)), File.ReadAllBytes(Path.Combine(Path.GetTempPath(), name)));
-                    Ui.Run(() => box().FindForm().Close());
+                    bool shown = Ui.WaitFor(() => box() != null && box().Image != null);
+                    byte[] copied = shown ? File.ReadAllBytes(Path.Combine(Path.GetTempPath(), name)) : null;
+                    Ui.Run(() => { foreach (var d in Application.OpenForms.OfType<PictureShowDialog>().ToList()) d.Close(); });
                     click.Join(5000);
+                    Assert.True(shown);
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "My Documents", "My Pictures", name)), copied);
                 }
             }
             finally

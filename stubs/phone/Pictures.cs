@@ -55,12 +55,15 @@ partial class Phone
 
         int thumb_size = Marshal.SizeOf(typeof(ClientHandler.IMG_THUMBNAIL));
         byte[] folder_bytes = ToBytes(folders.ToArray());
+        // The desktop reads the 8-byte header with one Read, so it goes out in one piece.
+        byte[] head = new byte[12 + folder_bytes.Length];
+        Buffer.BlockCopy(BitConverter.GetBytes(ClientHandler.MD_PICTURES_THUMBNAIL_LIST), 0, head, 0, 4);
+        Buffer.BlockCopy(BitConverter.GetBytes(pictures.Count * thumb_size), 0, head, 4, 4);
+        Buffer.BlockCopy(BitConverter.GetBytes(folder_bytes.Length), 0, head, 8, 4);
+        Buffer.BlockCopy(folder_bytes, 0, head, 12, folder_bytes.Length);
         lock (write_lock)
         {
-            Write(BitConverter.GetBytes(ClientHandler.MD_PICTURES_THUMBNAIL_LIST));
-            Write(BitConverter.GetBytes(pictures.Count * thumb_size));
-            Write(BitConverter.GetBytes(folder_bytes.Length));
-            Write(folder_bytes);
+            Write(head);
             foreach (string picture in pictures)
             {
                 ClientHandler.IMG_THUMBNAIL thumb = new ClientHandler.IMG_THUMBNAIL();
