@@ -5,6 +5,9 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 
+// Every test class opens a MainWin on the one port and some set TALVOVIK_PHONE_DIR: one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TalvoVik.Tests
 {
     /// <summary>
