@@ -413,8 +413,9 @@ namespace TalvoVik
         private void pathCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
             // ParentForm is null while the constructor runs, which skips the load triggered by
-            // setting SelectedIndex there.
-            if (ParentForm != null)
+            // setting SelectedIndex there. The other handlers set current_folder and then
+            // pathCombo.Text, which selects a matching entry; that folder is already loading.
+            if (ParentForm != null && pathCombo.SelectedItem.ToString() != current_folder)
             {
                 ThumbListView.Items.Clear();
                 // The selected combo entry becomes the folder as is, so entries must keep the

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -79,13 +80,55 @@ namespace TalvoVik.Tests
         }
 
         [Fact]
-        public void CancelStartsTheClientAndTheListStopsAfterTheCancelledThumbnail()
+        public void EnteringAFolderTheComboListsAsksForItOnce()
+        {
+            using (var phone = new Phone())
+            {
+                string path;
+                var view = Open(phone, out path);
+                Action<int, string, string[]> enter = (index, folder, folders) =>
+                {
+                    Ui.Run(() =>
+                    {
+                        view.ThumbListView.Items[index].Selected = true;
+                        typeof(Control).GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(view.ThumbListView, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0) });
+                    });
+                    Assert.Equal(folder, Phone.FromBytes<IMG_FOLDER>(phone.Expect(ClientHandler.MD_PICTURES_GET_THUMBNAIL_PATH)).folder_name);
+                    SendList(phone, folders, 0, new string[0], new int[0]);
+                    Assert.True(Ui.WaitFor(() => !view.thumbsLoading));
+                };
+                SendList(phone, new[] { "A" }, 0, new string[0], new int[0]);
+                Assert.True(Ui.WaitFor(() => !view.thumbsLoading));
+                enter(1, path + @"A\", new string[0]);
+                enter(0, path, new[] { "A" });
+                enter(1, path + @"A\", new string[0]);
+                for (int i = 0; i < 5; i++)
+                    Assert.NotEqual(ClientHandler.MD_PICTURES_GET_THUMBNAIL_PATH, phone.Request().Key);
+            }
+        }
+
+        /// <summary>
+        /// Runs body with TALVOVIK_PHONE_DIR set to a new folder holding \My Documents\My Pictures.
+        /// </summary>
+        static void InPhoneDir(Action<string> body)
         {
             string old = Environment.GetEnvironmentVariable("TALVOVIK_PHONE_DIR");
             string dir = Path.Combine(Path.GetTempPath(), "pictests" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            Directory.CreateDirectory(Path.Combine(dir, "My Documents", "My Pictures"));
             Environment.SetEnvironmentVariable("TALVOVIK_PHONE_DIR", dir);
-            try
+            try { body(dir); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TALVOVIK_PHONE_DIR", old);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void CancelStartsTheClientAndTheListStopsAfterTheCancelledThumbnail()
+        {
+            InPhoneDir(dir =>
             {
                 using (var phone = new Phone())
                 {
@@ -98,25 +141,17 @@ namespace TalvoVik.Tests
                     Assert.True(Ui.WaitFor(() => !view.thumbsLoading));
                     Assert.Equal(new[] { "../", "a.jpg" }, Texts(view));
                 }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("TALVOVIK_PHONE_DIR", old);
-                Directory.Delete(dir, true);
-            }
+            });
         }
 
         [Fact]
         public void ViewerCopiesThePictureFromThePhone()
         {
-            string old = Environment.GetEnvironmentVariable("TALVOVIK_PHONE_DIR");
-            string dir = Path.Combine(Path.GetTempPath(), "pictests" + Guid.NewGuid().ToString("N"));
-            string name = "v" + Guid.NewGuid().ToString("N") + ".png";
-            Directory.CreateDirectory(Path.Combine(dir, "My Documents", "My Pictures"));
-            using (var bmp = new Bitmap(8, 8)) bmp.Save(Path.Combine(dir, "My Documents", "My Pictures", name));
-            Environment.SetEnvironmentVariable("TALVOVIK_PHONE_DIR", dir);
-            try
+            InPhoneDir(dir =>
             {
+                string name = "v" + Guid.NewGuid().ToString("N") + ".png";
+                string file = Path.Combine(dir, "My Documents", "My Pictures", name);
+                using (var bmp = new Bitmap(8, 8)) bmp.Save(file);
                 using (var phone = new Phone())
                 {
                     string path;
@@ -137,14 +172,9 @@ namespace TalvoVik.Tests
                     Ui.Run(() => { foreach (var d in Application.OpenForms.OfType<PictureShowDialog>().ToList()) d.Close(); });
                     click.Join(5000);
                     Assert.True(shown);
-                    Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "My Documents", "My Pictures", name)), copied);
+                    Assert.Equal(File.ReadAllBytes(file), copied);
                 }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("TALVOVIK_PHONE_DIR", old);
-                Directory.Delete(dir, true);
-            }
+            });
         }
     }
 }
