@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 
-// Every test's MainWin listens on the same port: test classes must not run at once.
+// Every test class opens a MainWin on the one port and some set TALVOVIK_PHONE_DIR: one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TalvoVik.Tests
