@@ -48,7 +48,7 @@ partial class Phone
             List<string> lines = new List<string>();
             lines.Add("# OID\tstart (" + TimeFormat + ")\tend\tsubject\tlocation");
             foreach (MyAppointment x in list)
-                lines.Add(x.OID + "\t" + Time(x.start_time).ToString(TimeFormat) + "\t" + Time(x.end_time).ToString(TimeFormat)
+                lines.Add(x.OID + "\t" + MainWin.ToDateTime(x.start_time).ToString(TimeFormat) + "\t" + MainWin.ToDateTime(x.end_time).ToString(TimeFormat)
                     + "\t" + Clean(x.subject) + "\t" + Clean(x.location));
             WriteData("appointments.txt", lines);
             Console.WriteLine((a.OID == 0 ? "new" : "changed") + " appointment: " + a.subject);
@@ -62,7 +62,7 @@ partial class Phone
             List<string> lines = new List<string>();
             lines.Add("# OID\tdone (1 completed, 0 not)\tdue (" + DateFormat + ", or -)\tsubject");
             foreach (MyTask x in list)
-                lines.Add(x.OID + "\t" + x.status + "\t" + (x.duecheked == 1 ? Time(x.duedate).ToString(DateFormat) : "-")
+                lines.Add(x.OID + "\t" + x.status + "\t" + (x.duecheked == 1 ? MainWin.ToDateTime(x.duedate).ToString(DateFormat) : "-")
                     + "\t" + Clean(x.subject));
             WriteData("tasks.txt", lines);
             Console.WriteLine((t.OID == 0 ? "new" : "changed") + " task: " + t.subject);
@@ -95,10 +95,10 @@ partial class Phone
     void SendAppointments()
     {
         List<MyAppointment> list = ReadAppointments();
-        list.Sort((a, b) => Time(a.start_time).CompareTo(Time(b.start_time)));
+        list.Sort((a, b) => MainWin.ToDateTime(a.start_time).CompareTo(MainWin.ToDateTime(b.start_time)));
         for (int i = 0; i < list.Count; i++)
         {
-            if (Time(list[i].start_time) > DateTime.Now)
+            if (MainWin.ToDateTime(list[i].start_time) > DateTime.Now)
             {
                 MyAppointment next = list[i];
                 next.IsNext = 1;
@@ -124,8 +124,8 @@ partial class Phone
         {
             MyAppointment a = new MyAppointment();
             a.OID = int.Parse(row[0]);
-            a.start_time = SystemTime(DateTime.ParseExact(row[1], TimeFormat, CultureInfo.InvariantCulture));
-            a.end_time = SystemTime(DateTime.ParseExact(row[2], TimeFormat, CultureInfo.InvariantCulture));
+            a.start_time = MainWin.ToSystemTime(DateTime.ParseExact(row[1], TimeFormat, CultureInfo.InvariantCulture));
+            a.end_time = MainWin.ToSystemTime(DateTime.ParseExact(row[2], TimeFormat, CultureInfo.InvariantCulture));
             a.subject = row.Length > 3 ? row[3] : "";
             a.location = row.Length > 4 ? row[4] : "";
             list.Add(a);
@@ -147,29 +147,12 @@ partial class Phone
             if (row[2] != "-")
             {
                 t.duecheked = 1;
-                t.duedate = SystemTime(DateTime.ParseExact(row[2], DateFormat, CultureInfo.InvariantCulture));
+                t.duedate = MainWin.ToSystemTime(DateTime.ParseExact(row[2], DateFormat, CultureInfo.InvariantCulture));
             }
             t.subject = row.Length > 3 ? row[3] : "";
             list.Add(t);
         }
         return list;
-    }
-
-    static DateTime Time(SYSTEMTIME t)
-    {
-        return new DateTime(t.Year, t.Month, t.Day, t.Hour, t.Minute, 0);
-    }
-
-    static SYSTEMTIME SystemTime(DateTime d)
-    {
-        SYSTEMTIME t = new SYSTEMTIME();
-        t.Year = (ushort)d.Year;
-        t.Month = (ushort)d.Month;
-        t.DayOfWeek = (ushort)d.DayOfWeek;
-        t.Day = (ushort)d.Day;
-        t.Hour = (ushort)d.Hour;
-        t.Minute = (ushort)d.Minute;
-        return t;
     }
 
     static void WriteData(string name, List<string> lines)

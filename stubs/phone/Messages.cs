@@ -84,7 +84,7 @@ partial class Phone
             msg.to_name = row[3];
             msg.to_phone = row[4];
             msg.folder_name = sms_folders[i, 1];
-            SYSTEMTIME time = ToSystemTime(DateTime.ParseExact(row[5], SMS_DATE_FORMATS, CultureInfo.InvariantCulture, DateTimeStyles.None));
+            SYSTEMTIME time = MainWin.ToSystemTime(DateTime.ParseExact(row[5], SMS_DATE_FORMATS, CultureInfo.InvariantCulture, DateTimeStyles.None));
             // A draft was never delivered: only its last edit time is set.
             if (msg.folder_name != "Drafts")
                 msg.delivery_time = time;
@@ -134,18 +134,5 @@ partial class Phone
             if (char.IsDigit(c))
                 digits += c;
         return digits;
-    }
-
-    static SYSTEMTIME ToSystemTime(DateTime t)
-    {
-        SYSTEMTIME s = new SYSTEMTIME();
-        s.Year = (ushort)t.Year;
-        s.Month = (ushort)t.Month;
-        s.DayOfWeek = (ushort)t.DayOfWeek;
-        s.Day = (ushort)t.Day;
-        s.Hour = (ushort)t.Hour;
-        s.Minute = (ushort)t.Minute;
-        s.Second = (ushort)t.Second;
-        return s;
     }
 }
