@@ -14,7 +14,7 @@ all: $(BUILD)/Program.exe $(NATIVE) $(if $(PHONE),$(BUILD)/PhoneStub.exe) $(if $
 $(BUILD)/Program.exe: $(SOURCES)
 	xbuild /nologo /verbosity:quiet /p:Configuration=Debug src/Program.csproj
 
-$(BUILD)/lib%.so: stubs/%.c
+$(BUILD)/lib%.so: stubs/%.c $(wildcard stubs/*.h)
 	@mkdir -p $(BUILD)
 	gcc -shared -fPIC -O2 -Wall -o $@ $< -ldl -lpthread
 

@@ -18,6 +18,7 @@
 #include <strings.h>
 #include <sys/stat.h>
 #include <unistd.h>
+#include "utf16.h"
 
 #define INVALID_HANDLE_VALUE ((void *)(intptr_t)-1)
 #define GENERIC_READ 0x80000000u
@@ -119,60 +120,18 @@ static char *path_utf8(const char *s)
 /* A UTF-8 copy of a UTF-16 path, with `\` as `/`. */
 static char *path_utf16(const uint16_t *s)
 {
-    size_t n = 0, i, o = 0;
-    char *p;
+    size_t n = 0;
+    char *p, *c;
     while (s && s[n])
         n++;
-    p = malloc(n * 3 + 1);
+    p = malloc(n * 3 + 6);
     if (!p)
         return NULL;
-    for (i = 0; i < n; i++) {
-        uint32_t c = s[i];
-        if (c >= 0xD800 && c < 0xDC00 && i + 1 < n && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
-            c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
-        if (c == '\\')
-            c = '/';
-        if (c < 0x80) {
-            p[o++] = (char)c;
-        } else if (c < 0x800) {
-            p[o++] = (char)(0xC0 | c >> 6);
-            p[o++] = (char)(0x80 | (c & 0x3F));
-        } else if (c < 0x10000) {
-            p[o++] = (char)(0xE0 | c >> 12);
-            p[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
-            p[o++] = (char)(0x80 | (c & 0x3F));
-        } else {
-            p[o++] = (char)(0xF0 | c >> 18);
-            p[o++] = (char)(0x80 | ((c >> 12) & 0x3F));
-            p[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
-            p[o++] = (char)(0x80 | (c & 0x3F));
-        }
-    }
-    p[o] = 0;
+    to_utf8(s, p, n * 3 + 6);
+    for (c = p; *c; c++)
+        if (*c == '\\')
+            *c = '/';
     return p;
-}
-
-/* UTF-8 name into a UTF-16 buffer of size units, cut to fit, ending in 0. */
-static void to_utf16(const char *s, uint16_t *out, size_t size)
-{
-    const unsigned char *u = (const unsigned char *)s;
-    size_t o = 0;
-    while (*u && o + 1 < size) {
-        uint32_t c = *u++;
-        int more = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
-        if (more)
-            c &= 0x3F >> more;
-        for (; more && (*u & 0xC0) == 0x80; more--)
-            c = c << 6 | (*u++ & 0x3F);
-        if (c >= 0x10000) {
-            if (o + 2 >= size)
-                break;
-            out[o++] = (uint16_t)(0xD800 + ((c - 0x10000) >> 10));
-            c = 0xDC00 + ((c - 0x10000) & 0x3FF);
-        }
-        out[o++] = (uint16_t)c;
-    }
-    out[o] = 0;
 }
 
 static void *add_handle(HANDLE *h)

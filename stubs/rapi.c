@@ -16,6 +16,7 @@
 #include <string.h>
 #include <sys/stat.h>
 #include <unistd.h>
+#include "utf16.h"
 
 #define INVALID_HANDLE ((intptr_t)-1)
 #define ERROR_FILE_NOT_FOUND 2
@@ -114,33 +115,6 @@ static void phone_dir(char *out, size_t n)
         snprintf(out, n, "../stubs/phonefs");
 }
 
-/* UTF-16 text into a UTF-8 buffer of n bytes, ended by 0. */
-static void to_utf8(const WCHAR *s, char *out, size_t n)
-{
-    size_t len = 0;
-    for (; s && *s && len + 5 < n; s++) {
-        uint32_t c = *s;
-        if (c >= 0xD800 && c < 0xDC00 && s[1] >= 0xDC00 && s[1] < 0xE000)
-            c = 0x10000 + ((c - 0xD800) << 10) + (*++s - 0xDC00);
-        if (c < 0x80)
-            out[len++] = (char)c;
-        else if (c < 0x800) {
-            out[len++] = (char)(0xC0 | c >> 6);
-            out[len++] = (char)(0x80 | (c & 0x3F));
-        } else if (c < 0x10000) {
-            out[len++] = (char)(0xE0 | c >> 12);
-            out[len++] = (char)(0x80 | (c >> 6 & 0x3F));
-            out[len++] = (char)(0x80 | (c & 0x3F));
-        } else {
-            out[len++] = (char)(0xF0 | c >> 18);
-            out[len++] = (char)(0x80 | (c >> 12 & 0x3F));
-            out[len++] = (char)(0x80 | (c >> 6 & 0x3F));
-            out[len++] = (char)(0x80 | (c & 0x3F));
-        }
-    }
-    out[len] = 0;
-}
-
 /* UTF-16 device path to a local path below the phone folder. */
 static void local_path(const WCHAR *device, char *out, size_t n)
 {
@@ -154,27 +128,6 @@ static void local_path(const WCHAR *device, char *out, size_t n)
     for (char *p = out + len; *p; p++)
         if (*p == '\\')
             *p = '/';
-}
-
-/* UTF-8 name into a UTF-16 buffer of n units, ended by 0. */
-static void to_utf16(const char *s, WCHAR *out, size_t n)
-{
-    const unsigned char *p = (const unsigned char *)s;
-    size_t len = 0;
-    while (*p && len + 2 < n) {
-        uint32_t c = *p++;
-        int more = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
-        if (more)
-            c &= 0x3F >> more;
-        for (; more > 0 && (*p & 0xC0) == 0x80; more--)
-            c = c << 6 | (*p++ & 0x3F);
-        if (c >= 0x10000) {
-            out[len++] = (WCHAR)(0xD800 + ((c - 0x10000) >> 10));
-            out[len++] = (WCHAR)(0xDC00 + ((c - 0x10000) & 0x3FF));
-        } else
-            out[len++] = (WCHAR)c;
-    }
-    out[len] = 0;
 }
 
 static FILETIME filetime(struct timespec t)
