@@ -17,8 +17,9 @@ namespace TalvoVik
         /// <summary>Dates; text that does not parse is compared as text.</summary>
         DateType,
         /// <summary>
-        /// Items whose Tag is true (folders and "..") before files, ".." first of all, then
-        /// case-insensitive text.
+        /// Items whose Tag is true (folders and "..") before files, ".." first of all, then the
+        /// file browser's columns: Name as case-insensitive text, Size by unit (B, K, M) and
+        /// number, Date as month/day/year.
         /// </summary>
         FileBrowserType
     }
@@ -131,6 +132,10 @@ namespace TalvoVik
                         if (folderX != folderY)
                             return folderX ? -1 : 1;
 
+                        if (sortColumn == 1)
+                            return sign * CompareFileSize(textX, textY);
+                        if (sortColumn == 2)
+                            return sign * CompareFileDate(textX, textY);
                         return sign * CompareText(textX, textY);
                     }
 
@@ -189,6 +194,37 @@ namespace TalvoVik
         private static bool IsFolder(ListViewItem item)
         {
             return (item.Tag is bool) && (bool)item.Tag;
+        }
+
+        /// <summary>
+        /// Compares sizes as CeBrowser writes them ("900B", "1.5K", "2.29M"): by unit, then by
+        /// number; text that does not parse is compared as text.
+        /// </summary>
+        private static int CompareFileSize(string x, string y)
+        {
+            double numberX, numberY;
+            int unitX = (x.Length > 0) ? "BKM".IndexOf(x[x.Length - 1]) : -1;
+            int unitY = (y.Length > 0) ? "BKM".IndexOf(y[y.Length - 1]) : -1;
+            if (unitX < 0 || unitY < 0 ||
+                !double.TryParse(x.Substring(0, x.Length - 1), NumberStyles.Float, CultureInfo.CurrentCulture, out numberX) ||
+                !double.TryParse(y.Substring(0, y.Length - 1), NumberStyles.Float, CultureInfo.CurrentCulture, out numberY))
+                return CompareText(x, y);
+
+            return (unitX != unitY) ? unitX.CompareTo(unitY) : numberX.CompareTo(numberY);
+        }
+
+        /// <summary>
+        /// Compares dates as CeBrowser writes them (month/day/year); text that does not parse is
+        /// compared as text.
+        /// </summary>
+        private static int CompareFileDate(string x, string y)
+        {
+            DateTime dateX, dateY;
+            if (DateTime.TryParseExact(x, "M/d/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateX) &&
+                DateTime.TryParseExact(y, "M/d/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateY))
+                return dateX.CompareTo(dateY);
+
+            return CompareText(x, y);
         }
 
         private static int CompareText(string x, string y)

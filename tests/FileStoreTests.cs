@@ -60,6 +60,38 @@ namespace TalvoVik.Tests
         }
 
         [Fact]
+        public void BrowserSortsSizeAndDateByValueBothWays()
+        {
+            var files = new[] { "a 300 2021-03-14", "b 700 2024-02-29", "c 900 2018-05-30", "d 1536 2023-11-02",
+                "e 5120 2019-07-04", "f 12000 2020-12-25", "g 2400000 2022-01-09" };
+            foreach (var f in files.Select(l => l.Split(' ')))
+            {
+                Write(phone + "/Docs/" + f[0], int.Parse(f[1]));
+                File.SetLastWriteTimeUtc(phone + "/Docs/" + f[0], DateTime.Parse(f[2]).AddHours(12));
+            }
+            Directory.CreateDirectory(phone + "/Docs/Sub");
+            var form = Ui.Run(() => { var f = new Form(); f.Controls.Add(new CeBrowser()); f.Show(); return f; });
+            try
+            {
+                var orders = Ui.Run(() =>
+                {
+                    var b = (CeBrowser)form.Controls[0];
+                    b.current_folder = @"\Docs\";
+                    b.fileListView.Items.Clear();
+                    b.GetFileListFromDevice(b.current_folder + "*.*");
+                    var click = typeof(ListView).GetMethod("OnColumnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    return new[] { 1, 1, 2, 2 }.Select(column =>
+                    {
+                        click.Invoke(b.fileListView, new object[] { new ColumnClickEventArgs(column) });
+                        return string.Concat(b.fileListView.Items.Cast<ListViewItem>().Select(i => i.Text == ".." ? "^" : i.Text.Substring(0, 1)));
+                    }).ToArray();
+                });
+                Assert.Equal(new[] { "^Sabcdefg", "^Sgfedcba", "^Scefagdb", "^Sbdgafec" }, orders);
+            }
+            finally { Ui.Run(() => form.Dispose()); }
+        }
+
+        [Fact]
         public void DeleteDirectoryRemovesTheWholeTree()
         {
             Write(phone + "/Tree/a.txt", 10);
