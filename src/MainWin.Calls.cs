@@ -9,7 +9,6 @@ namespace TalvoVik
         private IncomingCallDialog incomingCallDlg;
         private OutgoingCallDialog outgoingCallDlg;
         private TalkingDialog talkingDlg;
-        private ToolStripStatusLabel callStatusLabel;
 
         public void UpdateContactList(MyContactPhoneList[] input)
         {
@@ -78,13 +77,8 @@ namespace TalvoVik
         public void HideTalkingDlg(STOP_TALKING_INFO close_info)
         {
             CloseDialog(ref talkingDlg);
-            if (callStatusLabel == null)
-            {
-                callStatusLabel = new ToolStripStatusLabel();
-                statusStrip1.Items.Add(callStatusLabel);
-            }
             string who = string.IsNullOrEmpty(close_info.name) ? close_info.number : close_info.name;
-            callStatusLabel.Text = string.Format("Call with {0} ended, {1}:{2:00}", who,
+            connectionStatusLabel.Text = string.Format("Call with {0} ended, {1}:{2:00}", who,
                 close_info.duration / 60, close_info.duration % 60);
         }
 

@@ -187,7 +187,7 @@ namespace TalvoVik
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(460, 520);
+            this.ClientSize = new System.Drawing.Size(560, 520);
             this.Controls.Add(this.contentPanel);
             this.Controls.Add(this.outlookBar1);
             this.Controls.Add(this.statusStrip1);
