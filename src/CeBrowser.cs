@@ -330,6 +330,9 @@ namespace TalvoVik
                         Array data = e.Data.GetData(DataFormats.FileDrop)as Array;
                         string[] file_arr = data as string[];
                         string dest_folder_path;
+                        // Only files can be copied; a drop of other data, such as text, is ignored.
+                        if (file_arr == null)
+                            return;
 
                         // DragEnter clears the selection and DragOver selects only a folder under
                         // the cursor. A drop over a folder therefore targets that folder, and any

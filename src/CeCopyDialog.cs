@@ -39,6 +39,7 @@ namespace TalvoVik
         private void btnCancel_Click(object sender, EventArgs e)
         {
             ce_copy.CopyToDeviceThread.CancelAsync();
+            ce_copy.CopyFromDeviceThread.CancelAsync();
             CancellationPending = true;
         }
     }

@@ -252,8 +252,8 @@ namespace TalvoVik
                     PutCommandInQueue(MD_DESK_GET_PIC, null, 0);
                     
                     byte[] packet_header = new byte[2 * sizeof(int)];
-                    int byte_read = networkStream.Read(packet_header, 0, (2 * sizeof(int)));
-                    if (byte_read == 0) break;//client pressed disconnect
+                    int header_size = 2 * sizeof(int);
+                    if (!ReceivePacket(ref packet_header, ref header_size, ref networkStream)) break;//client pressed disconnect
                     int packet_type = BitConverter.ToInt32(packet_header, 0);
                     int data_size = BitConverter.ToInt32(packet_header, 4);
                     
@@ -471,7 +471,7 @@ namespace TalvoVik
 
                         case MD_MLINK_APP_LIST:
                             byte[] data_bytes11 = new byte[data_size];
-                            networkStream.Read(data_bytes11, 0, data_size);
+                            ReceivePacket(ref data_bytes11, ref data_size, ref networkStream);
 
                             int nStructSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(MLINK_APP));
                             int nStructCount = data_size / nStructSize;
@@ -508,7 +508,7 @@ namespace TalvoVik
 
                         case MD_DEV_INFO:
                             byte[] dev_info_bytes = new byte[data_size];
-                            networkStream.Read(dev_info_bytes, 0, data_size);
+                            ReceivePacket(ref dev_info_bytes, ref data_size, ref networkStream);
                             System.Runtime.InteropServices.GCHandle handle1 = System.Runtime.InteropServices.GCHandle.Alloc(dev_info_bytes, System.Runtime.InteropServices.GCHandleType.Pinned);
                             DEV_INFO dev_info = (DEV_INFO)System.Runtime.InteropServices.Marshal.PtrToStructure(handle1.AddrOfPinnedObject(), typeof(DEV_INFO));
                             handle1.Free();
@@ -572,7 +572,7 @@ namespace TalvoVik
 
                         case 25:
                             byte[] sys_info_bytes = new byte[data_size];
-                            networkStream.Read(sys_info_bytes, 0, data_size);
+                            ReceivePacket(ref sys_info_bytes, ref data_size, ref networkStream);
                             System.Runtime.InteropServices.GCHandle handle2 = System.Runtime.InteropServices.GCHandle.Alloc(sys_info_bytes, System.Runtime.InteropServices.GCHandleType.Pinned);
                             MD_SYSTEM_INFO sys_info = (MD_SYSTEM_INFO)System.Runtime.InteropServices.Marshal.PtrToStructure(handle2.AddrOfPinnedObject(), typeof(MD_SYSTEM_INFO));
                             handle2.Free();
@@ -585,7 +585,7 @@ namespace TalvoVik
 
                             //read the data and convert it to an integer
                             byte[] ui_buffer2 = new byte[data_size];
-                            networkStream.Read(ui_buffer2, 0, data_size);
+                            ReceivePacket(ref ui_buffer2, ref data_size, ref networkStream);
                             int result = BitConverter.ToInt32(ui_buffer2, 0);
 
                             //tell the app that sending the sms is complete
@@ -605,7 +605,7 @@ namespace TalvoVik
                             //read the data
                             byte[] ui_buffer3 = new byte[data_size];
 
-                            networkStream.Read(ui_buffer3, 0, data_size);
+                            ReceivePacket(ref ui_buffer3, ref data_size, ref networkStream);
 
                             //respond if the desktop wants to show the remote UI buttons
                             int ui_on = BitConverter.ToInt32(ui_buffer3, 0);
@@ -623,7 +623,7 @@ namespace TalvoVik
                         case MD_DESK_RESOLUTION_CHANGED:
                             byte[] ui_buffer8 = new byte[data_size];
                             int ui_offset1 = 0;
-                            networkStream.Read(ui_buffer8, 0, data_size);
+                            ReceivePacket(ref ui_buffer8, ref data_size, ref networkStream);
                             m_pic_width = BitConverter.ToInt32(ui_buffer8, ui_offset1);
                             ui_offset1 += sizeof(int);
                             m_pic_height = BitConverter.ToInt32(ui_buffer8, ui_offset1);
@@ -797,6 +797,10 @@ namespace TalvoVik
                 {
                     MessageBox.Show("SocketException server");
                     //client died
+                    break;
+                }
+                catch (Exception) //the window has gone, or a packet could not be handled
+                {
                     break;
                 }
 

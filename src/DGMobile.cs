@@ -212,13 +212,17 @@ namespace TalvoVik
                             //  so we can delete it.
                             if (0 == CeSetFileAttributes(tmpPathName, FILE_ATTRIBUTE_NORMAL))
                             {
-                                return CeGetLastError();
+                                int iSetError = CeGetLastError();
+                                CeFindClose(handle);
+                                return iSetError;
                             }
 
                             // Delete the file
                             if (0 == CeDeleteFile(tmpPathName))
                             {
-                                return CeGetLastError();
+                                int iDeleteError = CeGetLastError();
+                                CeFindClose(handle);
+                                return iDeleteError;
                             }
                         }
                     }
@@ -284,9 +288,10 @@ namespace TalvoVik
     {
         CopyToDeviceThread.DoWork += new DoWorkEventHandler(CopyToDeviceThread_DoWork);
         CopyFromDeviceThread.DoWork += new DoWorkEventHandler(CopyFromDeviceThread_DoWork);
-        // Only the to-device worker accepts CancelAsync. The from-device copy is stopped through
-        // CopyingCanceled instead.
+        // Both workers accept CancelAsync; the internal copy dialog stops the from-device copy
+        // through CopyingCanceled as well.
         CopyToDeviceThread.WorkerSupportsCancellation = true; 
+        CopyFromDeviceThread.WorkerSupportsCancellation = true;
     }
 
     void CopyToDeviceThread_DoWork(object sender, DoWorkEventArgs e)
@@ -366,6 +371,9 @@ namespace TalvoVik
 
         String[] source_items = copyparams.source_items;
         String dest = copyparams.dest;
+        // A cancel or a dialog close from an earlier run must not end this one.
+        CopyingCanceled = false;
+        CloseCopyDialog = false;
 
         OnDataCopy(new CeFileCopyArg(CeCopyEvent.CopyStart, null, null, null, 0, 0, 0));
         // The dialog gets a thread of its own because this worker thread is busy with the copy
@@ -390,7 +398,7 @@ namespace TalvoVik
                 CopyFileFromDevice(Convert.ToString(source_items[i]), dest + "\\" + name);
             }
 
-            if (CopyingCanceled)
+            if (CopyingCanceled || CopyFromDeviceThread.CancellationPending)
             {
                 break;
             }
@@ -442,6 +450,7 @@ namespace TalvoVik
             // Device directory
             CE_FIND_DATA fileData = new CE_FIND_DATA();
                 System.IntPtr fileHandle = CeFindFirstFile(copy_item, out fileData);
+            CeFindClose(fileHandle);
             if ((fileData.dwFileAttributes & FILE_ATTRIBUTE_DIRECTORY) == FILE_ATTRIBUTE_DIRECTORY)
             {
                 return true;
@@ -455,6 +464,7 @@ namespace TalvoVik
             WIN32_FIND_DATA fileData = new WIN32_FIND_DATA();
 
             System.IntPtr fileHandle = FindFirstFile(copy_item, out fileData);
+            FindClose(fileHandle);
 
             if ((fileData.dwFileAttributes & FILE_ATTRIBUTE_DIRECTORY) == FILE_ATTRIBUTE_DIRECTORY)
             {
@@ -496,10 +506,15 @@ namespace TalvoVik
                     // take for a separator under Mono.
                     String dest_folderpath = dest_file.Substring(0, dest_file.LastIndexOf('\\')).TrimEnd('\\');
                     uint bytes_copied = 0;
-                    // The loop ends when a read fails or returns zero bytes at end of file.
+                    // The loop ends when a read fails or returns zero bytes at end of file, or when a
+                    // write fails.
                     while ((ReadFile(source_file_handle, buffer, (uint)buffer.Length, out nNumberOfBytesRead, IntPtr.Zero) > 0) && (nNumberOfBytesRead > 0))
                         {
-                            CeWriteFile(dest_file_handle, buffer, nNumberOfBytesRead, out nNumberOfBytesWritten, 0);
+                            if (CeWriteFile(dest_file_handle, buffer, nNumberOfBytesRead, out nNumberOfBytesWritten, 0) == 0)
+                            {
+                                WFMessageBox.Show("Copying " + filename + " to the device failed (error " + CeGetLastError() + ").", "mDesktop", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                break;
+                            }
                             bytes_copied += nNumberOfBytesWritten;
                             // With a 100,000-byte buffer, a 250,000-byte file is sent as three
                             // chunks of 100,000, 100,000 and 50,000 bytes, reporting bytes left of
@@ -545,7 +560,11 @@ namespace TalvoVik
                     uint bytes_copied = 0;
                     while ((CeReadFile(source_file_handle, buffer, (uint)buffer.Length, out nNumberOfBytesRead, 0) > 0) && (nNumberOfBytesRead > 0))
                     {
-                        WriteFile(dest_file_handle, buffer, nNumberOfBytesRead, out nNumberOfBytesWritten, IntPtr.Zero);
+                        if (WriteFile(dest_file_handle, buffer, nNumberOfBytesRead, out nNumberOfBytesWritten, IntPtr.Zero) == 0)
+                        {
+                            WFMessageBox.Show("Copying " + filename + " from the device failed (error " + GetLastError() + ").", "mDesktop", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            break;
+                        }
                         bytes_copied += nNumberOfBytesWritten;
                         OnDataCopy(new CeFileCopyArg(CeCopyEvent.CopyInProgress, filename, source_folderpath, dest_folderpath, nToCopy, nToCopy - bytes_copied, bytes_copied));
 
@@ -561,7 +580,7 @@ namespace TalvoVik
                         copyBytesCopied = bytes_copied;
 
                         // Breaking here leaves a partly written file on the PC.
-                        if (CopyingCanceled)
+                        if (CopyingCanceled || CopyFromDeviceThread.CancellationPending)
                         {
                           break;
                         }

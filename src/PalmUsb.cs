@@ -205,6 +205,13 @@ namespace TalvoVik
 			}
 		}
 
+		~PalmUsb()
+		{
+			// The device interface registered by the constructor lives as long as the object.
+			if (m_hDevInterface != IntPtr.Zero)
+				PalmUsbUnRegisterDeviceInterface(m_hDevInterface);
+		}
+
 		protected void ListenForData()
 		{
 			while (ConnectionOpen())
@@ -229,17 +236,22 @@ namespace TalvoVik
 		/// </summary>
 		public int Read(byte[] buffer, int count)
 		{
-			BufferData(count);
+			// The listening thread fills m_rBuffer in BufferData; both hold m_Sync while they use it.
+			lock (m_Sync)
+			{
+				BufferData(count);
 
-            int ncopy = m_rBuffer.Count;
-			Array.Copy(m_rBuffer.ToArray(), buffer, ncopy);
-            m_rBuffer.RemoveRange(0, ncopy);
+				int ncopy = m_rBuffer.Count;
+				Array.Copy(m_rBuffer.ToArray(), buffer, ncopy);
+				m_rBuffer.RemoveRange(0, ncopy);
 
-            return ncopy;
+				return ncopy;
+			}
         }
 
 		protected void BufferData(int minBytes)
 		{
+			lock (m_Sync)
 			if (ConnectionOpen())
 			{
                 // A minBytes of -1 means read until a receive returns no bytes; otherwise read

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -92,6 +93,32 @@ namespace TalvoVik.Tests
         }
 
         [Fact]
+        public void PathHistoryRootListsNoUpAndATextDropIsIgnored()
+        {
+            Directory.CreateDirectory(phone + "/Docs");
+            var form = Ui.Run(() => { var f = new Form(); f.Controls.Add(new CeBrowser()); f.Show(); return f; });
+            try
+            {
+                Ui.Run(() =>
+                {
+                    var b = (CeBrowser)form.Controls[0];
+                    var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                    b.fileListView.Items[0].Selected = true;
+                    typeof(Control).GetMethod("OnMouseDoubleClick", flags).Invoke(b.fileListView, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0) });
+                    Assert.Equal(@"\Docs\", b.current_folder);
+                    var combo = (ComboBox)typeof(CeBrowser).GetField("pathCombo", flags).GetValue(b);
+                    combo.SelectedIndex = combo.Items.IndexOf(@"\");
+                    Assert.Equal(@"\", b.current_folder);
+                    Assert.Equal(new[] { "Docs" }, b.fileListView.Items.Cast<ListViewItem>().Select(i => i.Text));
+
+                    var text = new DragEventArgs(new DataObject(DataFormats.Text, "hello"), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+                    typeof(CeBrowser).GetMethod("fileListView_DragDrop", flags).Invoke(b, new object[] { b.fileListView, text });
+                });
+            }
+            finally { Ui.Run(() => form.Dispose()); }
+        }
+
+        [Fact]
         public void DeleteDirectoryRemovesTheWholeTree()
         {
             Write(phone + "/Tree/a.txt", 10);
@@ -121,6 +148,67 @@ namespace TalvoVik.Tests
             Assert.True(ended.WaitOne(10000));
             Assert.Equal(File.ReadAllBytes(desk + "/Album/one.jpg"), File.ReadAllBytes(desk + "/Back/Album/one.jpg"));
             Assert.Equal(File.ReadAllBytes(desk + "/Album/Sub/two.txt"), File.ReadAllBytes(desk + "/Back/Album/Sub/two.txt"));
+        }
+
+        /// <summary>
+        /// Cancel on the copy dialog, then on the progress window it shows, stops a copy from the
+        /// phone after the current 100,000-byte chunk; the next copy runs whole with its progress.
+        /// </summary>
+        [Fact]
+        public void CancelledCopyFromThePhoneStopsAndTheNextOneRunsWhole()
+        {
+            Write(phone + "/big.bin", 1000000);
+            Write(phone + "/small.bin", 10);
+            var dlg = Ui.Run(() => new CeCopyDialog());
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            Action<CeCopyDialog> cancel = f => typeof(Button).GetMethod("OnClick", flags)
+                .Invoke(typeof(CeCopyDialog).GetField("btnCancel", flags).GetValue(f), new object[] { EventArgs.Empty });
+            // the progress window CeCopy shows on a thread of its own, which adds it to OpenForms
+            Func<CeCopyDialog> progress = () =>
+            {
+                while (true)
+                    try { return Application.OpenForms.OfType<CeCopyDialog>().FirstOrDefault(f => f != dlg && f.Visible); }
+                    catch (InvalidOperationException) { }
+            };
+            var ended = new AutoResetEvent(false);
+            Action<int> onChunk = null;
+            int chunk = 0;
+            dlg.ce_copy.OnDataCopying += (o, e) =>
+            {
+                if (e.copy_event == CeCopyEvent.CopyInProgress) onChunk(++chunk);
+                if (e.copy_event == CeCopyEvent.CopyEnd) ended.Set();
+            };
+            Func<string, string[], string> copy = (to, items) =>
+            {
+                chunk = 0;
+                Directory.CreateDirectory(desk + to);
+                dlg.CopyItemsFromDevice(items, desk + to);
+                Assert.True(ended.WaitOne(10000));
+                Assert.True(SpinWait.SpinUntil(() => progress() == null, 5000));
+                return string.Join(" ", Directory.GetFiles(desk + to).Select(f => Path.GetFileName(f) + ":" + new FileInfo(f).Length));
+            };
+
+            onChunk = n =>
+            {
+                if (n > 1) return;
+                Assert.True(SpinWait.SpinUntil(() => progress() != null, 5000));
+                Ui.Run(() => cancel(dlg));
+            };
+            Assert.Equal("big.bin:100000", copy("/1", new[] { @"\big.bin", @"\small.bin" }));
+
+            onChunk = n =>
+            {
+                if (n > 1) return;
+                Assert.True(SpinWait.SpinUntil(() => progress() != null, 5000));
+                cancel(progress());
+                Thread.Sleep(500);
+            };
+            Assert.Equal("big.bin:100000", copy("/2", new[] { @"\big.bin", @"\small.bin" }));
+
+            bool shown = false;
+            onChunk = n => { if (n == 2) shown = SpinWait.SpinUntil(() => progress() != null && progress().lblFileName.Text.EndsWith("big.bin"), 5000); };
+            Assert.Equal("big.bin:1000000", copy("/3", new[] { @"\big.bin" }));
+            Assert.True(shown);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -31,6 +32,33 @@ namespace TalvoVik.Tests
 
             usb.Close();
             Assert.False(usb.ConnectionOpen());
+        }
+
+        [Fact]
+        public void ReadOnAnotherThreadWhileTheListenerBuffersKeepsEveryByte()
+        {
+            var usb = new PalmUsb(IntPtr.Zero, 0x54616c56);
+            Assert.True(usb.IsTreo());
+            // nothing handles DataReceived: the listening thread buffers whenever the test has read all
+            usb.Open();
+            try
+            {
+                var sent = new byte[20000];
+                for (int i = 0; i < sent.Length; i++) sent[i] = (byte)(i * 7 + i / 251);
+                var writer = new Thread(() => { for (int i = 0; i < sent.Length; i += 500) usb.Write(sent.Skip(i).Take(500).ToArray(), 500); });
+                writer.IsBackground = true;
+                writer.Start();
+                var got = new List<byte>();
+                var buf = new byte[1 << 20];
+                var end = DateTime.Now.AddSeconds(20);
+                while (got.Count < sent.Length && DateTime.Now < end)
+                {
+                    int n = usb.Read(buf, 500);
+                    for (int i = 0; i < n; i++) got.Add(buf[i]);
+                }
+                Assert.Equal(sent, got.ToArray());
+            }
+            finally { usb.Close(); }
         }
     }
 }
