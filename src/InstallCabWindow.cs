@@ -77,9 +77,16 @@ namespace TalvoVik
 
 
             // The default value of this App Paths key holds the full path of the app manager
-            // executable, which GetValue(null) reads.
+            // executable, which GetValue(null) reads. Without the key (no app manager installed)
+            // nothing is started.
             RegistryKey Key_des = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\CEAPPMGR.EXE");
+            if (Key_des == null)
+            {
+                MessageBoxEx.Show(this, "The application manager is not installed, so the cab cannot be installed.", "mDesktop", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             string path = Key_des.GetValue(null) as string;
+            Key_des.Close();
             // The ini path is quoted so that a folder with spaces arrives as one argument.
             Process.Start(path, "\"" + directory + "mdesktop.ini\"");
             return;
@@ -94,12 +101,12 @@ namespace TalvoVik
             int index  = s.IndexOf("URL=",0);
             if(index != -1)
             {
+                // The URL runs to the end of its line (CRLF or LF) or of the file.
                 int index2 =  s.IndexOf('\n',index);
-                if(index2 != -1)
-                {
-                    index = index + 4;
-                    url = s.Substring(index,index2 - index - 1);
-                }
+                if(index2 == -1)
+                    index2 = s.Length;
+                index = index + 4;
+                url = s.Substring(index,index2 - index).TrimEnd('\r');
             }
             return url;
         }
@@ -154,12 +161,14 @@ namespace TalvoVik
             {
                 MemoryStream URLstrm;
                 URLstrm = (MemoryStream)e.Data.GetData("UniformResourceLocator",true);
-                string temp = System.Text.Encoding.ASCII.GetString(URLstrm.ToArray());
+                // The link and the title are null-terminated; what follows the null is dropped.
+                string temp = System.Text.Encoding.ASCII.GetString(URLstrm.ToArray()).Split('\0')[0];
 
                  /* it appears that the shortcut title starts from the 76th byte of the file group descriptor*/
                 
+                // A drag with a link but no file group descriptor takes the link as its title.
                 MemoryStream stream = (MemoryStream)e.Data.GetData("FileGroupDescriptor",true);
-                string  temp1 =  System.Text.Encoding.ASCII.GetString(stream.ToArray(), 76, stream.ToArray().Length - 76);
+                string  temp1 =  stream == null ? temp : System.Text.Encoding.ASCII.GetString(stream.ToArray(), 76, stream.ToArray().Length - 76).Split('\0')[0];
                 // Replace is case-sensitive, so only ".url" and ".URL" are removed; a mixed-case
                 // ".Url" stays in the title.
                 string temp2 = temp1.Replace(".url", "");

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -14,8 +17,12 @@ namespace TalvoVik.Tests
         /// </summary>
         static void Drop(InstallCabWindow panel, string file)
         {
-            var args = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0,
-                DragDropEffects.Copy, DragDropEffects.Copy);
+            Drop(panel, new DataObject(DataFormats.FileDrop, new[] { file }));
+        }
+
+        static void Drop(InstallCabWindow panel, IDataObject data)
+        {
+            var args = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
             Ui.Run(() => typeof(InstallCabWindow).GetMethod("install_panel_DragDrop", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(panel, new object[] { panel, args }));
         }
@@ -58,6 +65,39 @@ namespace TalvoVik.Tests
         }
 
         [Fact]
+        public void CabWithoutAppManagerKeyIsReportedNotThrown()
+        {
+            const string name = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\CEAPPMGR.EXE";
+            object saved;
+            using (var key = Registry.LocalMachine.OpenSubKey(name))
+                saved = key == null ? null : key.GetValue("");
+            Registry.LocalMachine.DeleteSubKeyTree(name, false);
+            string cabs = TempDir();
+            string cab = Path.Combine(cabs, "Game.cab");
+            File.WriteAllBytes(cab, new byte[] { 0x4d, 0x53, 0x43, 0x46 });
+            try
+            {
+                var panel = Ui.Run(() => new InstallCabWindow());
+                // The message box is modal, so the drop runs on a thread of its own.
+                Exception error = null;
+                var drop = new Thread(() => { try { Drop(panel, cab); } catch (Exception ex) { error = ex; } });
+                drop.Start();
+                Func<Form> box = () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "mDesktop");
+                Assert.True(Ui.WaitFor(() => error != null || box() != null));
+                Assert.Null(error);
+                Ui.Run(() => box().Close());
+                Assert.True(drop.Join(5000));
+            }
+            finally
+            {
+                if (saved != null)
+                    using (var key = Registry.LocalMachine.CreateSubKey(name))
+                        key.SetValue("", saved);
+                Directory.Delete(cabs, true);
+            }
+        }
+
+        [Fact]
         public void DroppedUrlFileGoesToPhoneAsFavorite()
         {
             string dir = TempDir();
@@ -72,6 +112,14 @@ namespace TalvoVik.Tests
                     var url = Phone.FromBytes<URLLINK>(phone.Expect(ClientHandler.MD_ADD_URL_LINK_TO_FAVORITES));
                     Assert.Equal("https://www.debian.org/News/", url.link);
                     Assert.Equal("Debian News", url.title);
+
+                    // A link dragged without a file group descriptor is titled by the link itself.
+                    var link = new DataObject();
+                    link.SetData("UniformResourceLocator", new MemoryStream(Encoding.ASCII.GetBytes("https://www.debian.org/\0")));
+                    Drop(phone.Win.installCabWindow1, link);
+                    url = Phone.FromBytes<URLLINK>(phone.Expect(ClientHandler.MD_ADD_URL_LINK_TO_FAVORITES));
+                    Assert.Equal("https://www.debian.org/", url.link);
+                    Assert.Equal("https://www.debian.org/", url.title);
                 }
             }
             finally
