@@ -115,6 +115,8 @@ namespace TalvoVik
                 // text 13 high give an offset of (255 - 13) / 2 = 121.
                 loadingStringRect.Offset(0, (int)(e.ClipRectangle.Height - e.Graphics.MeasureString(loadingString, this.Font).Height) / 2);
                 e.Graphics.DrawString(loadingString, this.Font, gray_brush, loadingStringRect, format);
+                gray_brush.Dispose();
+                format.Dispose();
             }
         }
         
@@ -133,9 +135,10 @@ namespace TalvoVik
             if (in_filter_index == -1)
                 return;
 
-            // Releases the old image and repaints with the loading text before the next copy
-            // starts. The flag also blocks further clicks until CopyEnd.
+            // Releases the old image, deletes its temp copy and repaints with the loading text
+            // before the next copy starts. The flag also blocks further clicks until CopyEnd.
             pictureBox.Image.Dispose();
+            File.Delete(Path.GetTempPath() + _pic_file_name);
             pictureBox.Image = null;
             loadingImage = true;
             pictureBox.Refresh();
@@ -167,6 +170,7 @@ namespace TalvoVik
                 return;
 
             pictureBox.Image.Dispose();
+            File.Delete(Path.GetTempPath() + _pic_file_name);
             pictureBox.Image = null;
             loadingImage = true;
             pictureBox.Refresh();

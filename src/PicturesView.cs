@@ -90,8 +90,10 @@ namespace TalvoVik
         public void UpdateProgress(string filename, string source_folder_path, string dest_folder_path, uint filesize, uint bytes_copied)
         {
             // Multiplying before dividing keeps the integer division from dropping to zero: 300 of
-            // 1200 bytes gives 100 * 300 / 1200 = 25, while 300 / 1200 alone is 0.
-            int per = (int)(100 * bytes_copied / filesize);
+            // 1200 bytes gives 100 * 300 / 1200 = 25, while 300 / 1200 alone is 0. The product is
+            // taken in 64 bits, as 100 times more than about 42 MB overflows 32; a zero-byte file
+            // reports 100, which avoids dividing by zero.
+            int per = filesize == 0 ? 100 : (int)(100UL * bytes_copied / filesize);
             copy_dlg.progressBar1.Value = per;
             copy_dlg.lblFileName.Text = filename;
             copy_dlg.lblFromTo.Text = "From '" + Path.GetFileName(source_folder_path) + "' to '" + Path.GetFileName(dest_folder_path) + "'";
@@ -478,7 +480,13 @@ namespace TalvoVik
             // Loading is stopped by starting the client at mDesktopClientInstallPath through
             // CeCreateProcess with the argument "cancel_img_load"; this handler changes no local
             // state.
-            if (MainWin.CeCreateProcess(MainWin.mDesktopClientInstallPath, "cancel_img_load", IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, ref si, out pi) == 0) { ;}
+            if (MainWin.CeCreateProcess(MainWin.mDesktopClientInstallPath, "cancel_img_load", IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, ref si, out pi) != 0)
+            {
+                // Nothing here waits on the started client, so its process and thread handles
+                // (device handles) are closed at once.
+                CeCopy.CeCloseHandle(pi.hProcess);
+                CeCopy.CeCloseHandle(pi.hThread);
+            }
         }
 
 

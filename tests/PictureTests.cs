@@ -145,6 +145,42 @@ namespace TalvoVik.Tests
         }
 
         [Fact]
+        public void CopyProgressOfAFileOver42MBNeverFallsBack()
+        {
+            InPhoneDir(dir =>
+            {
+                string name = "big" + Guid.NewGuid().ToString("N") + ".bin";
+                string file = Path.Combine(Path.GetTempPath(), name);
+                using (var f = File.Create(file)) f.SetLength(45000000);
+                try
+                {
+                    using (var phone = new Phone())
+                    {
+                        string path;
+                        var view = Open(phone, out path);
+                        SendList(phone, new string[0], 0, new string[0], new int[0]);
+                        Assert.True(Ui.WaitFor(() => !view.thumbsLoading));
+                        var dlg = (CeCopyDialog)typeof(PicturesView).GetField("copy_dlg", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+                        // Subscribed after the view, so each value is read once the view has set it.
+                        var seen = new List<int>();
+                        dlg.ce_copy.OnDataCopying += (o, e) => { if (e.copy_event == CeCopyEvent.CopyInProgress) seen.Add(Ui.Run(() => dlg.progressBar1.Value)); };
+                        var args = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+                        Ui.Run(() => typeof(PicturesView).GetMethod("ThumbListView_DragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { view, args }));
+                        Assert.True(Ui.WaitFor(() => !dlg.IsBusy(), 60000));
+                        Assert.Equal(45000000, new FileInfo(Path.Combine(dir, "My Documents", "My Pictures", name)).Length);
+                        for (int i = 1; i < seen.Count; i++)
+                            Assert.True(seen[i] >= seen[i - 1], seen[i - 1] + " then " + seen[i]);
+                        Assert.Equal(100, seen[seen.Count - 1]);
+                    }
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
+            });
+        }
+
+        [Fact]
         public void ViewerCopiesThePictureFromThePhone()
         {
             InPhoneDir(dir =>
