@@ -45,6 +45,11 @@ namespace TalvoVik
         /// </summary>
         public string selected_item_phonenum;
         public string selected_item_name;
+
+        /// <summary>
+        /// The one font every coloring range of the chat box uses.
+        /// </summary>
+        Font chat_font = new Font("Microsoft Sans Serif", 8, FontStyle.Regular, GraphicsUnit.Point);
         
         public SMSView()
         {
@@ -636,11 +641,11 @@ namespace TalvoVik
                         chatboxText += smsnames;
                         if (smsnames == "Me")
                         {
-                            chat_coloring.Add(new ColorPosition(smsnames.Length, new Font("Microsoft Sans Serif", 8, FontStyle.Regular, GraphicsUnit.Point), Color.FromArgb(84, 84, 84), chatboxText));
+                            chat_coloring.Add(new ColorPosition(smsnames.Length, chat_font, Color.FromArgb(84, 84, 84), chatboxText));
                         }
                         else
                         {
-                            chat_coloring.Add(new ColorPosition(smsnames.Length, new Font("Microsoft Sans Serif", 8, FontStyle.Regular, GraphicsUnit.Point), Color.FromArgb(84, 84, 84), chatboxText));
+                            chat_coloring.Add(new ColorPosition(smsnames.Length, chat_font, Color.FromArgb(84, 84, 84), chatboxText));
                         }
                         
                         string foldername_date =
@@ -706,7 +711,7 @@ namespace TalvoVik
                         }
 
                         chatboxText += says;
-                        chat_coloring.Add(new ColorPosition(says.Length, new Font("Microsoft Sans Serif", 8, FontStyle.Regular, GraphicsUnit.Point), Color.FromArgb(84, 84, 84), chatboxText));
+                        chat_coloring.Add(new ColorPosition(says.Length, chat_font, Color.FromArgb(84, 84, 84), chatboxText));
                         // The newline is appended after the header range is recorded, so it stays
                         // outside that range.
                         chatboxText += "\n";
@@ -718,11 +723,11 @@ namespace TalvoVik
                         chatboxText += _chat;
                         if (smsnames == "Me")
                         {
-                            chat_coloring.Add(new ColorPosition(_chat.Length, new Font("Microsoft Sans Serif", 8, FontStyle.Regular, GraphicsUnit.Point), Color.Black, chatboxText));
+                            chat_coloring.Add(new ColorPosition(_chat.Length, chat_font, Color.Black, chatboxText));
                         }
                         else
                         {
-                            chat_coloring.Add(new ColorPosition(_chat.Length, new Font("Microsoft Sans Serif", 8, FontStyle.Regular, GraphicsUnit.Point), Color.Black, chatboxText));
+                            chat_coloring.Add(new ColorPosition(_chat.Length, chat_font, Color.Black, chatboxText));
                         }
                         
                     }

@@ -25,6 +25,7 @@ namespace TalvoVik
             Rectangle rect = new Rectangle(0, 0, Calendarlabel.Width - 1, Calendarlabel.Height - 1);
             System.Drawing.Drawing2D.LinearGradientBrush br = new System.Drawing.Drawing2D.LinearGradientBrush(rect, Color.FromArgb(127, 157, 185), Color.FromArgb(255, 255, 255), (System.Drawing.Drawing2D.LinearGradientMode)System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
             e.Graphics.FillRectangle(br, rect);
+            br.Dispose();
 
             e.Graphics.DrawString("Calendar", Calendarlabel.Font, Brushes.White, 1, 2);
 
@@ -32,6 +33,7 @@ namespace TalvoVik
             Color t = Color.FromArgb(127, 157, 185);
             Bitmap bit_rss = TalvoVik.Properties.Resources.news;
             bit_rss.MakeTransparent(Color.FromArgb(255, 255, 255));
+            bit_rss.Dispose();
         }
 
         private void Tasklabel_Paint(object sender, PaintEventArgs e)
@@ -39,6 +41,7 @@ namespace TalvoVik
             Rectangle rect = new Rectangle(0, 0, Calendarlabel.Width - 1, Calendarlabel.Height - 1);
             System.Drawing.Drawing2D.LinearGradientBrush br = new System.Drawing.Drawing2D.LinearGradientBrush(rect, Color.FromArgb(127, 157, 185), Color.FromArgb(255, 255, 255), (System.Drawing.Drawing2D.LinearGradientMode)System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
             e.Graphics.FillRectangle(br, rect);
+            br.Dispose();
 
             e.Graphics.DrawString("Tasks", Calendarlabel.Font, Brushes.White, 1, 2);
 
@@ -46,6 +49,7 @@ namespace TalvoVik
             Color t = Color.FromArgb(127, 157, 185);
             Bitmap bit_rss = TalvoVik.Properties.Resources.news;
             bit_rss.MakeTransparent(Color.FromArgb(255, 255, 255));
+            bit_rss.Dispose();
         }
 
 
@@ -66,17 +70,20 @@ namespace TalvoVik
                         {
                             // Only IsNext == 1 gets the green marker, drawn 5 px left of the item;
                             // the empty markers sit 13 px left.
-                            e.Graphics.DrawImage(TalvoVik.Properties.Resources.green6, new Point(con.Left - 5, con.Top + 2));
+                            using (Bitmap marker = TalvoVik.Properties.Resources.green6)
+                                e.Graphics.DrawImage(marker, new Point(con.Left - 5, con.Top + 2));
                             continue;
                         }
                         break;
 
                     case "no appointments":
-                        e.Graphics.DrawImage(TalvoVik.Properties.Resources.empty4, new Point(con.Left - 13, con.Top + 2));
+                        using (Bitmap marker = TalvoVik.Properties.Resources.empty4)
+                            e.Graphics.DrawImage(marker, new Point(con.Left - 13, con.Top + 2));
                         continue;
 
                     case "no tasks":
-                        e.Graphics.DrawImage(TalvoVik.Properties.Resources.empty4, new Point(con.Left - 13, con.Top + 2));
+                        using (Bitmap marker = TalvoVik.Properties.Resources.empty4)
+                            e.Graphics.DrawImage(marker, new Point(con.Left - 13, con.Top + 2));
                         continue;
                     default:
                         continue;
@@ -122,6 +129,13 @@ namespace TalvoVik
             foreach (Control c in clist)
             {
                 ItemsPanel.Controls.Remove(c);
+                // The header comes back in ShowTaskItems; the links are made anew there, each
+                // with a font of its own, so both are released here.
+                if (c != Tasklabel)
+                {
+                    c.Font.Dispose();
+                    c.Dispose();
+                }
             }
 
         }
