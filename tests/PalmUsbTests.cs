@@ -41,6 +41,8 @@ namespace TalvoVik.Tests
             Assert.True(usb.IsTreo());
             // nothing handles DataReceived: the listening thread buffers whenever the test has read all
             usb.Open();
+            // the listener of an instance closed just before may still be in its last receive
+            Thread.Sleep(200);
             try
             {
                 var sent = new byte[20000];
