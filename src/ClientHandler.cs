@@ -275,7 +275,7 @@ namespace TalvoVik
                             else //just say the client was idle
                             {
                                 byte[] buffer = new byte[2 * sizeof(int)];
-                                Buffer.BlockCopy(BitConverter.GetBytes(2 * sizeof(int)), 0, buffer, 0, sizeof(int));
+                                Buffer.BlockCopy(BitConverter.GetBytes(MD_IDLE), 0, buffer, 0, sizeof(int));
                                 Buffer.BlockCopy(BitConverter.GetBytes(0), 0, buffer, sizeof(int), sizeof(int));
                                 networkStream.Write(buffer, 0, buffer.Length);
                             }
@@ -322,19 +322,19 @@ namespace TalvoVik
                             break;
 
                         case MD_MDESKTOP_CONNECT_OK:
-                            ConnectOkDelegate bb = new ConnectOkDelegate(((MainWin)m_main).OnConnectOk);
-                            m_main.Invoke(bb);
+                            ConnectOkDelegate connect_ok = new ConnectOkDelegate(((MainWin)m_main).OnConnectOk);
+                            m_main.Invoke(connect_ok);
                             break;
 
                         case MD_SMSVIEW_UPDATE_SINGLE_MAPI_MSG:
-                            byte[] data_bytes311 = new byte[data_size];
-                            ReceivePacket(ref data_bytes311, ref data_size, ref networkStream);
+                            byte[] single_msg_bytes = new byte[data_size];
+                            ReceivePacket(ref single_msg_bytes, ref data_size, ref networkStream);
 
-                            MAPI_MSG[] packets2 =
-                            GetStructArrayFromByteData<MAPI_MSG>(ref data_bytes311);
+                            MAPI_MSG[] single_msg =
+                            GetStructArrayFromByteData<MAPI_MSG>(ref single_msg_bytes);
 
-                            UpdateMapiSingleMessage bb1 = new UpdateMapiSingleMessage(((MainWin)m_main).UpdateMapiSingleMsg);
-                            m_main.Invoke(bb1, new object[] { packets2[0] });
+                            UpdateMapiSingleMessage update_msg = new UpdateMapiSingleMessage(((MainWin)m_main).UpdateMapiSingleMsg);
+                            m_main.Invoke(update_msg, new object[] { single_msg[0] });
 
                             break;
 
@@ -494,15 +494,15 @@ namespace TalvoVik
 
                         case MD_PHONE_CONTACT_LIST:
 
-                            byte[] data_bytes1112 = new byte[data_size];
+                            byte[] contact_bytes = new byte[data_size];
 
-                            ReceivePacket(ref data_bytes1112, ref data_size, ref networkStream);
+                            ReceivePacket(ref contact_bytes, ref data_size, ref networkStream);
 
-                            MyContactPhoneList[] myPhoneNumber =
-                            GetStructArrayFromByteData<MyContactPhoneList>(ref data_bytes1112);
+                            MyContactPhoneList[] phone_contacts =
+                            GetStructArrayFromByteData<MyContactPhoneList>(ref contact_bytes);
 
                             UpdateContactListDelegate n = new UpdateContactListDelegate(((MainWin)m_main).UpdateContactList);
-                            m_main.Invoke(n, new object[] { myPhoneNumber });
+                            m_main.Invoke(n, new object[] { phone_contacts });
 
                             break;
 
@@ -551,10 +551,10 @@ namespace TalvoVik
 
                             ReceivePacket(ref data_bytes16, ref data_size, ref networkStream);
 
-                            MyTask[] myTaskx = GetStructArrayFromByteData<MyTask>(ref data_bytes16);
+                            MyTask[] single_task = GetStructArrayFromByteData<MyTask>(ref data_bytes16);
 
                             ShowTaskEditDialogDelegate t2 = new ShowTaskEditDialogDelegate(((MainWin)m_main).ShowTaskEditDialog);
-                            m_main.Invoke(t2, new object[] { myTaskx[0] });
+                            m_main.Invoke(t2, new object[] { single_task[0] });
 
                             break;
 
@@ -563,14 +563,14 @@ namespace TalvoVik
 
                             ReceivePacket(ref data_bytes15, ref data_size, ref networkStream);
 
-                            MyAppointment[] myAppointmentz = GetStructArrayFromByteData<MyAppointment>(ref data_bytes15);
+                            MyAppointment[] single_appointment = GetStructArrayFromByteData<MyAppointment>(ref data_bytes15);
 
                             ShowAppointmentEditDialogDelegate t3 = new ShowAppointmentEditDialogDelegate(((MainWin)m_main).ShowAppointmentEditDialog);
-                            m_main.Invoke(t3, new object[] { myAppointmentz[0] });
+                            m_main.Invoke(t3, new object[] { single_appointment[0] });
 
                             break;
 
-                        case 25:
+                        case MD_INFO_SYSTEM_INFO_DATA:
                             byte[] sys_info_bytes = new byte[data_size];
                             ReceivePacket(ref sys_info_bytes, ref data_size, ref networkStream);
                             System.Runtime.InteropServices.GCHandle handle2 = System.Runtime.InteropServices.GCHandle.Alloc(sys_info_bytes, System.Runtime.InteropServices.GCHandleType.Pinned);
@@ -581,7 +581,7 @@ namespace TalvoVik
                             m_main.Invoke(p, new object[] { sys_info});
                             break;
 
-                        case MD_SMS_SENDSMS_REPLY: //MD_SMS_SENDSMS_REPLY
+                        case MD_SMS_SENDSMS_REPLY:
 
                             //read the data and convert it to an integer
                             byte[] ui_buffer2 = new byte[data_size];
@@ -600,7 +600,7 @@ namespace TalvoVik
                             m_main.Invoke(ussrd, new object[] { result_sent });
                             break;
 
-                        case 31: //MD_CALL_NUMBER_REPLY
+                        case MD_CALL_NUMBER_REPLY:
 
                             //read the data
                             byte[] ui_buffer3 = new byte[data_size];
@@ -619,7 +619,7 @@ namespace TalvoVik
                             }
                             break;
 
-                        case 16:
+                        case MD_DESK_RES:
                         case MD_DESK_RESOLUTION_CHANGED:
                             byte[] ui_buffer8 = new byte[data_size];
                             int ui_offset1 = 0;
@@ -669,9 +669,9 @@ namespace TalvoVik
                             //create bitmap header
                             BITMAPINFO bmp_header = new BITMAPINFO();
                             bmp_header.biSize = 40;
-                            bmp_header.biWidth = 100;
-                            bmp_header.biHeight = 100;
-                            bmp_header.biSizeImage = 30000;
+                            bmp_header.biWidth = THUMBPIC_WIDTH;
+                            bmp_header.biHeight = THUMBPIC_HEIGHT;
+                            bmp_header.biSizeImage = THUMBPIC_BYTES_PERPIXEL * THUMBPIC_WIDTH * THUMBPIC_HEIGHT;
                             bmp_header.biCompression = 0; //BI_RGB
                             bmp_header.biPlanes = 1;
                             bmp_header.biBitCount = 24;
@@ -679,13 +679,13 @@ namespace TalvoVik
                             //create bitmaps
                             for (int i = 0; i < img_thumbs.Length; i++)
                             {
-                                IntPtr temp_m_pvBits = IntPtr.Zero;
-                                IntPtr mm_hBitmap = CreateDIBSection(new System.IntPtr(0), ref bmp_header, 0, out temp_m_pvBits, new IntPtr(0), 0);
-                                System.Runtime.InteropServices.Marshal.Copy(img_thumbs[i].pic, 0, temp_m_pvBits, 30000);
-                                System.Drawing.Bitmap temp_bmp = System.Drawing.Image.FromHbitmap(mm_hBitmap);
+                                IntPtr thumb_pvBits = IntPtr.Zero;
+                                IntPtr thumb_hBitmap = CreateDIBSection(new System.IntPtr(0), ref bmp_header, 0, out thumb_pvBits, new IntPtr(0), 0);
+                                System.Runtime.InteropServices.Marshal.Copy(img_thumbs[i].pic, 0, thumb_pvBits, THUMBPIC_BYTES_PERPIXEL * THUMBPIC_WIDTH * THUMBPIC_HEIGHT);
+                                System.Drawing.Bitmap temp_bmp = System.Drawing.Image.FromHbitmap(thumb_hBitmap);
                                 bmps[i].thumbnail_bmp = temp_bmp;
                                 bmps[i].filename = img_thumbs[i].filename;
-                                DeleteObject(mm_hBitmap);
+                                DeleteObject(thumb_hBitmap);
                             }
 
                             //notify main interface
@@ -694,7 +694,7 @@ namespace TalvoVik
 
                             break;
 
-                        case 1:
+                        case MD_DESK_PIC:
 
                             //delete old bitmap bytes (if any)
                             if (m_hBitmap != IntPtr.Zero)
@@ -722,7 +722,7 @@ namespace TalvoVik
                             m_hBitmap = CreateDIBSection(new System.IntPtr(0), ref bmi, 0, out m_ppvBits, new IntPtr(0), 0);
                             if (m_hBitmap != IntPtr.Zero)
                             {
-                                long stride = (((long)Math.Abs((long)m_pic_width) * 16 + 31) / 32) * 4;
+                                long stride = ((Math.Abs((long)m_pic_width) * 16 + 31) / 32) * 4;
                                 m_dib_size = stride * Math.Abs((long)m_pic_height);
                             }
 
@@ -744,7 +744,7 @@ namespace TalvoVik
                             }
                             break;
 
-                        case 18:
+                        case MD_DESK_PIC_PART:
 
                             //read the data from the socket
                             byte[] data_bytes2 = new byte[data_size];
