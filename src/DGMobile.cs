@@ -197,8 +197,6 @@ namespace TalvoVik
 
                         // Build up our file path using the passed in
                         //  [path] and the file/foldername we just found:
-                        tmpPathName = string.Empty;
-
                         tmpPathName = path + "\\" + findData.cFileName;
 
                         if ((findData.dwFileAttributes & FILE_ATTRIBUTE_DIRECTORY) == FILE_ATTRIBUTE_DIRECTORY)
@@ -253,7 +251,6 @@ namespace TalvoVik
 
                 // Remove the directory
                 if(0 == CeRemoveDirectory(path)) {
-                    CeGetLastError();
                     return CeGetLastError();
                 }
             }
@@ -668,10 +665,10 @@ namespace TalvoVik
 
 
         // A failed create, for example because the folder already exists, doesn't stop the copy.
-        int createDirector = CreateDirectory(dest_folder, IntPtr.Zero);
-        if (createDirector == 0)
+        int createdir = CreateDirectory(dest_folder, IntPtr.Zero);
+        if (createdir == 0)
         {
-            int lie = GetLastError();
+            int lastError = GetLastError();
         }
 
         CE_FIND_DATA findData;
