@@ -116,7 +116,7 @@ namespace TalvoVik
             #region Members
             private ShellDataObject dataObj;
             private CeCopyDialog copy_dlg;
-            private TextBoxMarginCustomise comboBox1Icon;
+            private TextBoxMarginCustomise pathComboIcon;
             private ListViewColumnSorter lvwColumnSorter;
             #endregion
 
@@ -132,10 +132,10 @@ namespace TalvoVik
                 // before any item is listed.
                 SetSmallSystemImageList();
 
-                comboBox1Icon = new TextBoxMarginCustomise();
-                comboBox1Icon.ImageList = imageList1;
-                comboBox1Icon.Icon = 0;
-                comboBox1Icon.Attach(pathCombo);
+                pathComboIcon = new TextBoxMarginCustomise();
+                pathComboIcon.ImageList = imageList1;
+                pathComboIcon.Icon = 0;
+                pathComboIcon.Attach(pathCombo);
                 lvwColumnSorter = new ListViewColumnSorter(ref fileListView, false, new SortColumnTypes[1] { SortColumnTypes.FileBrowserType });
                 lvwColumnSorter.Order = System.Windows.Forms.SortOrder.Ascending;
                 copy_dlg = new CeCopyDialog();
@@ -286,7 +286,7 @@ namespace TalvoVik
                     dataObj.SetData(DataFormats.FileDrop, file_list.ToArray());
                     // The flag is set to 1 for the length of the drag and set back to 0 in
                     // QueryContinueDrag once the button is released.
-                    dataObj.SetData("InShellDragLoop", (int)1);
+                    dataObj.SetData("InShellDragLoop", 1);
                     fileListView.DoDragDrop(dataObj, DragDropEffects.Move | DragDropEffects.Copy);    // Begin drag and drop
                 }
 
@@ -420,7 +420,7 @@ namespace TalvoVik
                     // been released and the drag ends in a drop.
                     if (e.KeyState == 0)
                     {
-                        dataObj.SetData("InShellDragLoop", (int)0);
+                        dataObj.SetData("InShellDragLoop", 0);
                         e.Action = DragAction.Drop;
                         Cursor.Current = Cursors.WaitCursor;
                     }
@@ -494,7 +494,7 @@ namespace TalvoVik
                     this.Cursor = Cursors.Arrow;
                     
                     fileListView.Sort();
-                    return lst.ToArray(System.Type.GetType("System.String")) as string[];
+                    return lst.ToArray(typeof(string)) as string[];
                 }
                 
                 //this will display .. when directory is empty
@@ -583,11 +583,11 @@ namespace TalvoVik
                 else flags |= SHGFI_LARGEICON; 
 
                 SHFILEINFO shFileInfo = new SHFILEINFO();
-                uint pNull = (uint)Marshal.SizeOf(shFileInfo.GetType());
+                uint cbFileInfo = (uint)Marshal.SizeOf(shFileInfo.GetType());
 
                 // The path only has to be syntactically valid. With SHGFI_SYSICONINDEX the return
                 // value is the shared system image list handle, not information about this path.
-                return SHGetFileInfo(@"c:\", FILE_ATTRIBUTE_NORMAL, ref shFileInfo, pNull, flags);
+                return SHGetFileInfo(@"c:\", FILE_ATTRIBUTE_NORMAL, ref shFileInfo, cbFileInfo, flags);
             }
 
             private int GetImageIndex(string file, IconSize size, bool isDirectory)
@@ -604,7 +604,7 @@ namespace TalvoVik
                 // file's icon follows its extension.
                 if (isDirectory == false)
                     attributes = FILE_ATTRIBUTE_NORMAL;
-                else attributes = SHGFI_USEFILEATTRIBUTES;
+                else attributes = FILE_ATTRIBUTE_DIRECTORY;
 
                 SHFILEINFO shFileInfo = new SHFILEINFO();
 

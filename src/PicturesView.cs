@@ -17,7 +17,7 @@ namespace TalvoVik
         public bool thumbsLoading = true;
         public ImageList ThumbImageList;
         CeCopyDialog copy_dlg = new CeCopyDialog();
-        private TextBoxMarginCustomise comboBox1Icon;
+        private TextBoxMarginCustomise pathComboIcon;
 
         public delegate void HideDialogDelegate();
 
@@ -32,7 +32,7 @@ namespace TalvoVik
             // CopyEnd all reach this control.
             copy_dlg.ce_copy.OnDataCopying += new CeCopy.OnCopyEventHandler(ce_copy_OnDataCopying);
             ThumbImageList = new ImageList();
-            ThumbImageList.ImageSize = new Size(100, 100);
+            ThumbImageList.ImageSize = new Size(ClientHandler.THUMBPIC_WIDTH, ClientHandler.THUMBPIC_HEIGHT);
             ThumbImageList.ColorDepth = ColorDepth.Depth32Bit;
                ThumbListView.LargeImageList = ThumbImageList;
                current_folder = "\\My Documents\\My Pictures\\";
@@ -40,10 +40,10 @@ namespace TalvoVik
             // Setting the index fires pathCombo_SelectedIndexChanged while ParentForm is still
             // null, so that handler starts no load here.
             pathCombo.SelectedIndex = 0;
-            comboBox1Icon = new TextBoxMarginCustomise();
-            comboBox1Icon.ImageList = imageList1;
-            comboBox1Icon.Icon = 0;
-            comboBox1Icon.Attach(pathCombo);
+            pathComboIcon = new TextBoxMarginCustomise();
+            pathComboIcon.ImageList = imageList1;
+            pathComboIcon.Icon = 0;
+            pathComboIcon.Attach(pathCombo);
 
             // m has to be set before EnableLoadingInfoPic, which reads m.pic_tab_cliked and
             // m.outlookBar1.
@@ -730,8 +730,6 @@ namespace TalvoVik
         /// </summary>
         public ListViewNF() : base()
         {
-            this.SetStyle(ControlStyles.AllPaintingInWmPaint |
-                ControlStyles.OptimizedDoubleBuffer, true);
             // EnableNotifyMessage is the style that makes OnNotifyMessage get called at all.
             this.SetStyle(ControlStyles.AllPaintingInWmPaint |
                                     ControlStyles.OptimizedDoubleBuffer |
