@@ -28,11 +28,11 @@ namespace TalvoVik
         /// Adds each of the specified columns to the collection.
         /// </summary>
         /// <param name="values">The columns to add.</param>
-        public void hitColumnHeader(hitColumnHeader[] values)
+        public void AddRange(hitColumnHeader[] values)
         {
             foreach( hitColumnHeader value in values )
                 this.Add( value );
-        }//hitColumnHeader
+        }//AddRange
     
         /// <summary>
         /// CollectionBase removes the first match and throws ArgumentException if the value is not
@@ -81,7 +81,7 @@ namespace TalvoVik
                 else
                     return null;
             }
-        }//hitColumnHeader
+        }//this
             
 
         /// <summary>
