@@ -79,14 +79,14 @@ namespace TalvoVik
             // The default value of this App Paths key holds the full path of the app manager
             // executable, which GetValue(null) reads. Without the key (no app manager installed)
             // nothing is started.
-            RegistryKey Key_des = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\CEAPPMGR.EXE");
-            if (Key_des == null)
+            RegistryKey appPathsKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\CEAPPMGR.EXE");
+            if (appPathsKey == null)
             {
                 MessageBoxEx.Show(this, "The application manager is not installed, so the cab cannot be installed.", "mDesktop", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            string path = Key_des.GetValue(null) as string;
-            Key_des.Close();
+            string path = appPathsKey.GetValue(null) as string;
+            appPathsKey.Close();
             // The ini path is quoted so that a folder with spaces arrives as one argument.
             Process.Start(path, "\"" + directory + "mdesktop.ini\"");
             return;
@@ -162,21 +162,21 @@ namespace TalvoVik
                 MemoryStream URLstrm;
                 URLstrm = (MemoryStream)e.Data.GetData("UniformResourceLocator",true);
                 // The link and the title are null-terminated; what follows the null is dropped.
-                string temp = System.Text.Encoding.ASCII.GetString(URLstrm.ToArray()).Split('\0')[0];
+                string link = System.Text.Encoding.ASCII.GetString(URLstrm.ToArray()).Split('\0')[0];
 
                  /* it appears that the shortcut title starts from the 76th byte of the file group descriptor*/
                 
                 // A drag with a link but no file group descriptor takes the link as its title.
                 MemoryStream stream = (MemoryStream)e.Data.GetData("FileGroupDescriptor",true);
-                string  temp1 =  stream == null ? temp : System.Text.Encoding.ASCII.GetString(stream.ToArray(), 76, stream.ToArray().Length - 76).Split('\0')[0];
+                string  descriptor_name =  stream == null ? link : System.Text.Encoding.ASCII.GetString(stream.ToArray(), 76, stream.ToArray().Length - 76).Split('\0')[0];
                 // Replace is case-sensitive, so only ".url" and ".URL" are removed; a mixed-case
                 // ".Url" stays in the title.
-                string temp2 = temp1.Replace(".url", "");
-                temp2 = temp2.Replace(".URL", "");
+                string title = descriptor_name.Replace(".url", "");
+                title = title.Replace(".URL", "");
                 URLLINK url = default(URLLINK);
    
-                url.link = temp;
-                url.title = temp2;
+                url.link = link;
+                url.title = title;
                 MainWin mainwin = this.ParentForm  as MainWin ;
                 mainwin.ProcessUrlLinkShortcut(url);
             }
