@@ -23,33 +23,21 @@ namespace TalvoVik
             // The gradient covers the label's own text, so the caption is drawn again in white on
             // top.
             Rectangle rect = new Rectangle(0, 0, Calendarlabel.Width - 1, Calendarlabel.Height - 1);
-            System.Drawing.Drawing2D.LinearGradientBrush br = new System.Drawing.Drawing2D.LinearGradientBrush(rect, Color.FromArgb(127, 157, 185), Color.FromArgb(255, 255, 255), (System.Drawing.Drawing2D.LinearGradientMode)System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
+            System.Drawing.Drawing2D.LinearGradientBrush br = new System.Drawing.Drawing2D.LinearGradientBrush(rect, Color.FromArgb(127, 157, 185), Color.FromArgb(255, 255, 255), System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
             e.Graphics.FillRectangle(br, rect);
             br.Dispose();
 
             e.Graphics.DrawString("Calendar", Calendarlabel.Font, Brushes.White, 1, 2);
-
-
-            Color t = Color.FromArgb(127, 157, 185);
-            Bitmap bit_rss = TalvoVik.Properties.Resources.news;
-            bit_rss.MakeTransparent(Color.FromArgb(255, 255, 255));
-            bit_rss.Dispose();
         }
 
         private void Tasklabel_Paint(object sender, PaintEventArgs e)
         {
             Rectangle rect = new Rectangle(0, 0, Calendarlabel.Width - 1, Calendarlabel.Height - 1);
-            System.Drawing.Drawing2D.LinearGradientBrush br = new System.Drawing.Drawing2D.LinearGradientBrush(rect, Color.FromArgb(127, 157, 185), Color.FromArgb(255, 255, 255), (System.Drawing.Drawing2D.LinearGradientMode)System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
+            System.Drawing.Drawing2D.LinearGradientBrush br = new System.Drawing.Drawing2D.LinearGradientBrush(rect, Color.FromArgb(127, 157, 185), Color.FromArgb(255, 255, 255), System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
             e.Graphics.FillRectangle(br, rect);
             br.Dispose();
 
             e.Graphics.DrawString("Tasks", Calendarlabel.Font, Brushes.White, 1, 2);
-
-
-            Color t = Color.FromArgb(127, 157, 185);
-            Bitmap bit_rss = TalvoVik.Properties.Resources.news;
-            bit_rss.MakeTransparent(Color.FromArgb(255, 255, 255));
-            bit_rss.Dispose();
         }
 
 
@@ -65,8 +53,8 @@ namespace TalvoVik
                         continue;
 
                     case "event item":
-                        int index = ((MyAppointment)(con.Tag)).IsNext;
-                        if (index == 1)
+                        int is_next = ((MyAppointment)(con.Tag)).IsNext;
+                        if (is_next == 1)
                         {
                             // Only IsNext == 1 gets the green marker, drawn 5 px left of the item;
                             // the empty markers sit 13 px left.
