@@ -483,7 +483,6 @@ namespace TalvoVik
          ****************/
         private bool IsUnread(List<MAPI_MSG> msg_list)
         {
-            bool none_are_unread = false;
             foreach (MAPI_MSG msg in msg_list)
             {
                 // Only a value of exactly 1 counts as unread.
@@ -492,7 +491,7 @@ namespace TalvoVik
                     return true;
                 }
             }
-            return none_are_unread;
+            return false;
         }
 
 
