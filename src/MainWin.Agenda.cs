@@ -26,7 +26,7 @@ namespace TalvoVik
             foreach (Control c in old)
                 c.Dispose();
 
-            Font font = new Font("Tahoma", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            Font font = new Font("Tahoma", 8.25F, FontStyle.Regular, GraphicsUnit.Point, 0);
             int x = dayview1.Calendarlabel.Left + 3;
             int y = dayview1.Calendarlabel.Bottom + 6;
 

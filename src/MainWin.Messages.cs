@@ -66,10 +66,10 @@ namespace TalvoVik
         /// </summary>
         public void UpdateMapiSingleMsg(MAPI_MSG notifyMsg)
         {
-            foreach (List<MAPI_MSG> old in new List<MAPI_MSG>[] { smsView1.InboxMsgList, smsView1.SentMsgList,
+            foreach (List<MAPI_MSG> folder in new List<MAPI_MSG>[] { smsView1.InboxMsgList, smsView1.SentMsgList,
                 smsView1.DraftsMsgList, smsView1.OutboxMsgList, smsView1.DeletedMsgList })
             {
-                old.RemoveAll(m => m.oid == notifyMsg.oid);
+                folder.RemoveAll(m => m.oid == notifyMsg.oid);
             }
             List<MAPI_MSG> list = SmsFolderList(notifyMsg.folder_name);
             if (list != null)

@@ -107,10 +107,9 @@ namespace TalvoVik
             if (title_info != null)
             {
                 TITLE_BAR_INFO t = title_info.Value;
-                string line = t.operator_name + "  signal " + t.signal_level + "%  battery " + t.battery_level + "%" +
+                status = t.operator_name + "  signal " + t.signal_level + "%  battery " + t.battery_level + "%" +
                     (t.battery_charging != 0 ? " (charging)" : "") + "  " + t.time;
-                status = line;
-                info += "Operator: " + line + "\n\n";
+                info += "Operator: " + status + "\n\n";
             }
             if (sys_info != null)
             {
