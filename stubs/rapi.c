@@ -139,31 +139,31 @@ static FILETIME filetime(struct timespec t)
 }
 
 /* Fills the fields flags selects of the entry dir/name; 0 when it has gone. */
-static int fill(CE_FIND_DATA *fd, const char *dir, const char *name, uint32_t flags)
+static int fill(CE_FIND_DATA *data, const char *dir, const char *name, uint32_t flags)
 {
     char path[4096];
     struct stat st;
     snprintf(path, sizeof path, "%s/%s", dir, name);
     if (stat(path, &st) != 0)
         return 0;
-    memset(fd, 0, sizeof *fd);
+    memset(data, 0, sizeof *data);
     if (flags & FAF_ATTRIBUTES)
-        fd->dwFileAttributes = S_ISDIR(st.st_mode) ? FILE_ATTRIBUTE_DIRECTORY
+        data->dwFileAttributes = S_ISDIR(st.st_mode) ? FILE_ATTRIBUTE_DIRECTORY
             : (st.st_mode & S_IWUSR) ? FILE_ATTRIBUTE_NORMAL : FILE_ATTRIBUTE_READONLY;
     if (flags & FAF_CREATION_TIME)
-        fd->ftCreationTime = filetime(st.st_mtim);
+        data->ftCreationTime = filetime(st.st_mtim);
     if (flags & FAF_LASTACCESS_TIME)
-        fd->ftLastAccessTime = filetime(st.st_atim);
+        data->ftLastAccessTime = filetime(st.st_atim);
     if (flags & FAF_LASTWRITE_TIME)
-        fd->ftLastWriteTime = filetime(st.st_mtim);
+        data->ftLastWriteTime = filetime(st.st_mtim);
     if (flags & FAF_SIZE_HIGH)
-        fd->nFileSizeHigh = S_ISDIR(st.st_mode) ? 0 : (uint32_t)((uint64_t)st.st_size >> 32);
+        data->nFileSizeHigh = S_ISDIR(st.st_mode) ? 0 : (uint32_t)((uint64_t)st.st_size >> 32);
     if (flags & FAF_SIZE_LOW)
-        fd->nFileSizeLow = S_ISDIR(st.st_mode) ? 0 : (uint32_t)st.st_size;
+        data->nFileSizeLow = S_ISDIR(st.st_mode) ? 0 : (uint32_t)st.st_size;
     if (flags & FAF_OID)
-        fd->dwOID = (uint32_t)st.st_ino;
+        data->dwOID = (uint32_t)st.st_ino;
     if (flags & FAF_NAME)
-        to_utf16(name, fd->cFileName, MAX_PATH);
+        to_utf16(name, data->cFileName, MAX_PATH);
     return 1;
 }
 

@@ -48,7 +48,7 @@ partial class Phone
         {
             if (line.Trim().Length == 0 || line.StartsWith("#"))
                 continue;
-            rows.Add(line.TrimEnd('\r').Split('\t'));
+            rows.Add(line.Split('\t'));
         }
         return rows;
     }
