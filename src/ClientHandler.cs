@@ -681,7 +681,7 @@ namespace TalvoVik
                             {
                                 IntPtr thumb_pvBits = IntPtr.Zero;
                                 IntPtr thumb_hBitmap = CreateDIBSection(new System.IntPtr(0), ref bmp_header, 0, out thumb_pvBits, new IntPtr(0), 0);
-                                System.Runtime.InteropServices.Marshal.Copy(img_thumbs[i].pic, 0, thumb_pvBits, THUMBPIC_BYTES_PERPIXEL * THUMBPIC_WIDTH * THUMBPIC_HEIGHT);
+                                System.Runtime.InteropServices.Marshal.Copy(img_thumbs[i].pic, 0, thumb_pvBits, bmp_header.biSizeImage);
                                 System.Drawing.Bitmap temp_bmp = System.Drawing.Image.FromHbitmap(thumb_hBitmap);
                                 bmps[i].thumbnail_bmp = temp_bmp;
                                 bmps[i].filename = img_thumbs[i].filename;
