@@ -125,6 +125,8 @@ namespace TalvoVik
 
         private static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
         private static readonly object m_Sync = new object();
+        // Reads waiting for m_Sync; the listening thread lets them in before its next pass.
+        private static int m_waitingReads;
 
 		private Thread DataReceivingThread;
 
@@ -216,6 +218,13 @@ namespace TalvoVik
 		{
 			while (ConnectionOpen())
             {
+				// Mono's lock is not fair: without this wait the next pass could take m_Sync again
+				// before a Read waiting on another thread wakes, any number of times.
+				while (Thread.VolatileRead(ref m_waitingReads) > 0)
+				{
+					Thread.Sleep(1);
+				}
+
 				// While the threshold is met, the event is raised on every pass. Handlers must
 				// drain the buffer with Read or they will be called again at once.
 				if (m_rBuffer.Count < MinBytesForOnDataReceivedEvent)
@@ -237,8 +246,10 @@ namespace TalvoVik
 		public int Read(byte[] buffer, int count)
 		{
 			// The listening thread fills m_rBuffer in BufferData; both hold m_Sync while they use it.
+			Interlocked.Increment(ref m_waitingReads);
 			lock (m_Sync)
 			{
+				Interlocked.Decrement(ref m_waitingReads);
 				BufferData(count);
 
 				int ncopy = m_rBuffer.Count;

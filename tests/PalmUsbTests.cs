@@ -62,5 +62,27 @@ namespace TalvoVik.Tests
             }
             finally { usb.Close(); }
         }
+
+        [Fact]
+        public void ReadsOnTheCallersThreadWithNothingSentEachWaitAboutTheReadTimeout()
+        {
+            var usb = new PalmUsb(IntPtr.Zero, 0x54616c56);
+            Assert.True(usb.IsTreo());
+            usb.Open();
+            try
+            {
+                // each Read waits for the listener's receive in progress and then its own (50 ms each);
+                // the short pause before each is when an unfair lock let the listener keep it for seconds
+                var buf = new byte[64];
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                for (int i = 0; i < 10; i++)
+                {
+                    Thread.Sleep(10);
+                    Assert.Equal(0, usb.Read(buf, 4));
+                }
+                Assert.True(watch.ElapsedMilliseconds < 5000, watch.ElapsedMilliseconds + " ms");
+            }
+            finally { usb.Close(); }
+        }
     }
 }
